@@ -102,7 +102,7 @@ public class BoostersMenu : Menu {
     /// </summary>
     private bool CanSelectBooster(BoosterManager.BoosterName booster)
     {
-        var boostMgr = BoosterManager.BoosterManagerSingleton.GetInstance();
+        var boostMgr = BoosterManagerSingleton.GetInstance();
         return boostMgr.GetBooster(_currentBooster).IsActual()
                     && !boostMgr.ActiveBoosters.Contains(boostMgr.GetBooster(_currentBooster));
     }

@@ -233,7 +233,7 @@ namespace GameFramework
             yield return new WaitForSeconds(3.0f);
 
             Background.Instance.SetGamePlayFogSettings();
-            Background.Instance.UpdateCurrentLight();
+            Background.Instance.UpdateCurrentLight(false);
 
             yield return new WaitForSeconds(2.0f);
             yield return new WaitForSeconds(1.0f);
@@ -247,7 +247,7 @@ namespace GameFramework
             PlayerController.Instance.GetComponent<Rigidbody2D>().isKinematic = false;
             PlayerController.Instance.GetComponent<Rigidbody2D>().gravityScale = 0.0f;
 
-            Laser.CreateLaser();
+            Laser.CreateLaser(go_protagonist.transform.position.y);
 
             MainCamera.Instance.ShowBoosters();
 

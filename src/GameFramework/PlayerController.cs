@@ -191,7 +191,7 @@ namespace GameFramework
             MenuManager.Instance.GoToGame(tutorial);
             MainCamera.Instance.FollowPlayer();
             GameState.CurrentMissionSessionCount++;
-            Laser.SetMovingMode(tutorial ? Laser.MovingMode.Tutorial : Laser.MovingMode.Normal);
+            Laser.SetMovingMode(tutorial ? Laser.MovingMode.Tutorial : Laser.MovingMode.ChaseHero);
             GameManager.Instance.DestroyShowOffPlatform();
         }
 

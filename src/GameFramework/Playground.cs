@@ -185,21 +185,21 @@ namespace GameFramework
         private void ProcessLevelGeneratorState()
         {
             // A boss starts only once the level has enough blocks and the current wall pattern is
-            // Walls, so the boss always follows a walled section.
+            // Common, so the boss always follows a walled section.
             if (_levelGenerator.CurState == DynamicLevelGenerator.State.GenericLevel)
             {
                 int nextLevel = Mathf.Min(_level + 1, Levels.Length - 1);
                 if (_levelGenerator.GetGeneratedBlocksCountThisState() >= Levels[nextLevel] &&
-                    _levelGenerator.GetWallPattern() == DynamicLevelGenerator.WallPattern.Walls)
+                    _levelGenerator.GetWallPattern() == WallSet.WallConfig.Сommon)
                 {
                     _levelGenerator.CurState = DynamicLevelGenerator.State.Boss;
                     return;
                 }
             }
 
-            // The bonus Empty stage after a boss moves on to the next level, capped at the last
+            // The CoinBonus stage after a boss moves on to the next level, capped at the last
             // entry of Levels.
-            if (_levelGenerator.CurState == DynamicLevelGenerator.State.Empty &&
+            if (_levelGenerator.CurState == DynamicLevelGenerator.State.CoinBonus &&
                 _levelGenerator.GetGeneratedBlocksCountThisState() >= BlocksBonusStage)
             {
                 _levelGenerator.CurState = DynamicLevelGenerator.State.GenericLevel;
@@ -277,11 +277,11 @@ namespace GameFramework
 
         public void OnLevelEvent(DynamicLevelGenerator.LevgenEvent levev)
         {
-            if (levev.eventName == DynamicLevelGenerator.LevgenEvent.EventName.StateChanged)
+            if (levev.eventName == DynamicLevelGenerator.LevgenEvent.EventName.EnterState)
             {
-                // The data of a StateChanged event holds the new State.
+                // The data of an EnterState event holds the new State.
                 var newState = (DynamicLevelGenerator.State) levev.data;
-                if (newState == DynamicLevelGenerator.State.Empty)
+                if (newState == DynamicLevelGenerator.State.CoinBonus)
                 {
                     Laser.SetMovingMode(Laser.MovingMode.ChaseHero);
                     Background.Instance.UpdateCurrentLight(false);

@@ -236,6 +236,16 @@ namespace GameFramework
             Invoke("UpdateSocialButtons", 1);
         }
 
+        /// <summary>
+        /// Shows the connect button while signed out and the disconnect button while signed in.
+        /// </summary>
+        private void UpdateSocialButtons()
+        {
+            bool loggedIn = GameCenterManager.IsLoggedIn();
+            transform.FindChild("Panel/btnGpsConnect").gameObject.SetActive(!loggedIn);
+            transform.FindChild("Panel/btnGpsDisconnect").gameObject.SetActive(loggedIn);
+        }
+
         public void GameCenterClicked()
         {
             SoundManager.PlaySoundUI("Button_Press");

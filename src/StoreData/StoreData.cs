@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using DataPipeline.StoreData;
-using GameFramework.Mission;
-using GameFramework.Upgrade;
+using static GameFramework.Mission;
+using static GameFramework.Upgrade;
 using UnityEngine;
 namespace StoreData
 {

@@ -1,0 +1,5 @@
+// Stand-in for the outside ExtensionMethods namespace that MissionManager imports; it uses nothing
+// from it, so the namespace is empty.
+namespace ExtensionMethods
+{
+}

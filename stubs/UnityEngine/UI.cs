@@ -1,0 +1,217 @@
+// Stand-in for the game engine's UI: graphics, images, buttons and their navigation, scroll views,
+// grids, the event system with its selection and pointer raycast, and events with listeners.
+// Written from what the game's scripts call; the engine itself is not on this machine.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public class UnityEvent
+    {
+        [Serializable]
+        public class PersistentCall
+        {
+            public Object target;
+            public string methodName;
+            public string argument;
+        }
+
+        /// <summary>Calls wired in the editor: a target object and a method name, saved with the scene.</summary>
+        public List<PersistentCall> persistentCalls = new List<PersistentCall>();
+
+        readonly List<UnityAction> _listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) { _listeners.Add(call); }
+
+        public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
+
+        public void RemoveAllListeners() { _listeners.Clear(); }
+
+        public void AddPersistentListener(Object target, string methodName, string argument = null)
+        {
+            persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
+        }
+
+        public void Invoke()
+        {
+            foreach (var call in persistentCalls.ToArray())
+            {
+                if (call.target == null) continue;
+                var m = call.target.GetType().GetMethod(call.methodName, BindingFlags.Instance | BindingFlags.Public);
+                if (m == null) continue;
+                var p = m.GetParameters();
+                object[] args = p.Length == 0 ? null : new[] { Convert.ChangeType(call.argument, p[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) };
+                m.Invoke(call.target, args);
+            }
+            foreach (var l in _listeners.ToArray()) l();
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour
+    {
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public Vector2 position { get; set; }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+    }
+
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface ISubmitHandler : IEventSystemHandler
+    {
+        void OnSubmit(BaseEventData eventData);
+    }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static EventFunction<ISubmitHandler> submitHandler
+        {
+            get { return (handler, data) => handler.OnSubmit(data); }
+        }
+
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            if (target == null || !target.activeInHierarchy) return false;
+            bool any = false;
+            foreach (var handler in target.GetComponents<T>())
+            {
+                functor(handler, eventData);
+                any = true;
+            }
+            return any;
+        }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+
+        GameObject _selected;
+
+        public GameObject currentSelectedGameObject { get { return _selected; } }
+
+        void OnEnable() { current = this; }
+
+        void OnDisable()
+        {
+            if (current == this) current = null;
+        }
+
+        public void SetSelectedGameObject(GameObject selected) { _selected = selected; }
+
+        /// <summary>The active graphics that take taps and whose screen rectangle holds the pointer.</summary>
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (var go in Engine.SceneObjects)
+            {
+                if (!go.activeInHierarchy || !(go.transform is RectTransform rt)) continue;
+                if (rt.screenRect.width <= 0 || rt.screenRect.height <= 0) continue;
+                var g = go.GetComponent<UnityEngine.UI.Graphic>();
+                if (g == null || !g.raycastTarget || !g.enabled) continue;
+                if (rt.screenRect.Contains(eventData.position)) raycastResults.Add(new RaycastResult { gameObject = go });
+            }
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public class Graphic : EventSystems.UIBehaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+    }
+
+    public class MaskableGraphic : Graphic
+    {
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite;
+        public Sprite overrideSprite;
+        public float fillAmount = 1f;
+    }
+
+    [Serializable]
+    public struct Navigation
+    {
+        public Selectable selectOnUp { get; set; }
+        public Selectable selectOnDown { get; set; }
+        public Selectable selectOnLeft { get; set; }
+        public Selectable selectOnRight { get; set; }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class Selectable : EventSystems.UIBehaviour
+    {
+        public bool interactable = true;
+        public Navigation navigation;
+
+        public Selectable FindSelectableOnUp() { return navigation.selectOnUp; }
+        public Selectable FindSelectableOnDown() { return navigation.selectOnDown; }
+        public Selectable FindSelectableOnLeft() { return navigation.selectOnLeft; }
+        public Selectable FindSelectableOnRight() { return navigation.selectOnRight; }
+
+        public virtual void Select()
+        {
+            if (EventSystems.EventSystem.current != null) EventSystems.EventSystem.current.SetSelectedGameObject(gameObject);
+        }
+    }
+
+    public class Button : Selectable, EventSystems.ISubmitHandler
+    {
+        public Events.UnityEvent onClick = new Events.UnityEvent();
+
+        /// <summary>A press does what the button is wired to, if it is active and interactable.</summary>
+        public bool Press()
+        {
+            if (!isActiveAndEnabled || !interactable) return false;
+            onClick.Invoke();
+            return true;
+        }
+
+        public void OnSubmit(EventSystems.BaseEventData eventData) { Press(); }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class ScrollRect : EventSystems.UIBehaviour
+    {
+        public RectTransform content;
+        public RectTransform viewport;
+        public float verticalNormalizedPosition = 1f;
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class GridLayoutGroup : EventSystems.UIBehaviour
+    {
+        public Vector2 cellSize = new Vector2(100, 100);
+    }
+}
