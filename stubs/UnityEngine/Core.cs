@@ -224,7 +224,11 @@ namespace UnityEngine
         public static void Save()
         {
             Directory.CreateDirectory(SaveFolder);
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(Data, new JsonSerializerOptions { WriteIndented = true }));
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Data, new JsonSerializerOptions
+            {
+                WriteIndented = true,
+                Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
+            }));
         }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
