@@ -64,7 +64,7 @@ namespace Host
             var hero = Obj(null, "protagonist", typeof(PlayerController), typeof(Rigidbody2D), typeof(CircleCollider2D));
             hero.tag = "Player";
             hero.layer = Prefabs.PlayerLayer;
-            hero.transform.position = new Vector3(10.5f, 1.5f, 0);
+            hero.transform.position = new Vector3(10.5f, 8.5f, 0);
             var body = hero.GetComponent<Rigidbody2D>();
             body.isKinematic = true;
             body.gravityScale = 0;
@@ -94,7 +94,7 @@ namespace Host
         {
             var platform = Obj(null, "showoffPlatform", typeof(Animation), typeof(BoxCollider2D));
             platform.tag = "platform";
-            platform.transform.position = new Vector3(10.5f, 0.4f, 0);
+            platform.transform.position = new Vector3(10.5f, 7.4f, 0);
             platform.GetComponent<BoxCollider2D>().size = new Vector2(4, 1);
             SetClip(platform, "default", 3f);
             return platform;
@@ -149,6 +149,8 @@ namespace Host
                 var pool = Obj(pools.transform, pair.Key, typeof(SpawnPool)).GetComponent<SpawnPool>();
                 pool.poolName = pair.Key;
                 pool.prefabs.AddRange(pair.Value);
+                // The boss is made when the pool starts, so Boss.Instance exists before the first boss stage.
+                if (pair.Key == "Enemies") pool.preloadAmount = 1;
             }
             return pools;
         }

@@ -36,11 +36,37 @@ namespace PathologicalGames
         /// <summary>The prefabs this pool spawns, each under its own name.</summary>
         public List<GameObject> prefabs = new List<GameObject>();
 
+        /// <summary>How many despawned copies of each prefab the pool makes when it starts.</summary>
+        public int preloadAmount;
+
         readonly List<Transform> _spawned = new List<Transform>();
         readonly Dictionary<string, List<Transform>> _despawned = new Dictionary<string, List<Transform>>();
         readonly Dictionary<Transform, string> _prefabOf = new Dictionary<Transform, string>();
 
-        void Awake() { PoolManager.Pools.Add(this); }
+        void Awake()
+        {
+            PoolManager.Pools.Add(this);
+            foreach (var prefab in prefabs)
+            {
+                for (int i = 0; i < preloadAmount; i++) Free(prefab.name).Add(MakeInstance(prefab, Vector3.zero, Quaternion.identity));
+            }
+        }
+
+        List<Transform> Free(string prefabName)
+        {
+            if (!_despawned.TryGetValue(prefabName, out var free)) _despawned[prefabName] = free = new List<Transform>();
+            return free;
+        }
+
+        Transform MakeInstance(GameObject prefab, Vector3 pos, Quaternion rot)
+        {
+            var go = (GameObject)Instantiate(prefab, pos, rot);
+            go.SetActive(false);
+            go.name = prefab.name;
+            go.transform.SetParent(transform, true);
+            _prefabOf[go.transform] = prefab.name;
+            return go.transform;
+        }
 
         void OnDestroy() { PoolManager.Pools.Remove(this); }
 
@@ -49,14 +75,12 @@ namespace PathologicalGames
         public Transform Spawn(string prefabName, Vector3 pos, Quaternion rot)
         {
             Transform instance = null;
-            if (_despawned.TryGetValue(prefabName, out var free))
+            var free = Free(prefabName);
+            free.RemoveAll(t => t == null);
+            if (free.Count > 0)
             {
-                free.RemoveAll(t => t == null);
-                if (free.Count > 0)
-                {
-                    instance = free[free.Count - 1];
-                    free.RemoveAt(free.Count - 1);
-                }
+                instance = free[free.Count - 1];
+                free.RemoveAt(free.Count - 1);
             }
             if (instance == null)
             {
@@ -66,12 +90,7 @@ namespace PathologicalGames
                     Debug.LogError("SpawnPool " + poolName + ": no prefab named " + prefabName);
                     return null;
                 }
-                var go = (GameObject)Instantiate(prefab, pos, rot);
-                go.SetActive(false);
-                go.name = prefabName;
-                instance = go.transform;
-                instance.SetParent(transform, true);
-                _prefabOf[instance] = prefabName;
+                instance = MakeInstance(prefab, pos, rot);
             }
             instance.position = pos;
             instance.rotation = rot;
@@ -91,9 +110,7 @@ namespace PathologicalGames
             instance.gameObject.BroadcastMessage("OnDespawned", this, SendMessageOptions.DontRequireReceiver);
             instance.gameObject.SetActive(false);
             if (instance.parent != transform) instance.SetParent(transform, true);
-            string prefabName = _prefabOf[instance];
-            if (!_despawned.TryGetValue(prefabName, out var free)) _despawned[prefabName] = free = new List<Transform>();
-            free.Add(instance);
+            Free(_prefabOf[instance]).Add(instance);
         }
 
         public void Despawn(Transform instance, float seconds)
