@@ -25,7 +25,7 @@ namespace UnityEngine
         static readonly List<Timed> _scheduled = new List<Timed>();
         static readonly List<Timed> _destroyQueue = new List<Timed>();
         static readonly List<Action> _updateHooks = new List<Action>();
-        static readonly Dictionary<string, MethodInfo> _methodCache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> _methodCache = new Dictionary<(Type, string, int), MethodInfo>();
         static int _suspend;
         static float _fixedAccumulator;
         static bool _sceneLoadPending;
@@ -320,7 +320,7 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name, int parameters)
         {
-            string key = type.FullName + ":" + name + ":" + parameters;
+            var key = (type, name, parameters);
             if (_methodCache.TryGetValue(key, out var cached)) return cached;
             MethodInfo found = null;
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
