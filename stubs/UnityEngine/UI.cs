@@ -180,6 +180,18 @@ namespace UnityEngine.UI
         public Selectable FindSelectableOnLeft() { return navigation.selectOnLeft; }
         public Selectable FindSelectableOnRight() { return navigation.selectOnRight; }
 
+        /// <summary>Interactable itself and not inside a canvas group that is switched off.</summary>
+        public bool IsInteractable()
+        {
+            if (!interactable) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group != null && !group.interactable) return false;
+            }
+            return true;
+        }
+
         public virtual void Select()
         {
             if (EventSystems.EventSystem.current != null) EventSystems.EventSystem.current.SetSelectedGameObject(gameObject);
@@ -193,7 +205,7 @@ namespace UnityEngine.UI
         /// <summary>A press does what the button is wired to, if it is active and interactable.</summary>
         public bool Press()
         {
-            if (!isActiveAndEnabled || !interactable) return false;
+            if (!isActiveAndEnabled || !IsInteractable()) return false;
             onClick.Invoke();
             return true;
         }

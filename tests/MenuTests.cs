@@ -1,0 +1,169 @@
+using System;
+using System.Linq;
+using GameFramework;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Tests.TestWorld;
+
+namespace Tests
+{
+    /// <summary>The menu jobs, from the start, through the host's scene.</summary>
+    public class MenuTests
+    {
+        static void Click(string path, float wait = 1f)
+        {
+            GameHost.Click(path);
+            GameHost.Wait(wait);
+        }
+
+        static void Back(float wait = 1f)
+        {
+            GameHost.Key(KeyCode.Escape);
+            GameHost.Wait(wait);
+        }
+
+        static MenuManager.Screens Screen { get { return MenuManager.Instance.GetCurrentScreen(); } }
+
+        /// <summary>A save past the tutorial, where the rate prompt was answered on this version.</summary>
+        static void NewSaveAfterTutorial()
+        {
+            NewSave();
+            TutorialDone();
+            PlayerPrefs.SetInt("Rated", 1);
+            PlayerPrefs.SetString("RatedVersion", Application.version);
+            Restart();
+            ToMainMenu();
+        }
+
+        [Fact]
+        public void MainMenuButtonsOpenTheirScreens()
+        {
+            NewSaveAfterTutorial();
+            string[] screens = { "btnMissions:Missions", "btnUpgrades:Upgrades", "btnSkin:Skin", "btnShop:Shop", "btnSettings:Settings", "btnRoulette:Roulette" };
+            foreach (var pair in screens)
+            {
+                string[] p = pair.Split(':');
+                Click("MenuManager/MainMenu/Panel/" + p[0]);
+                Assert.Equal(Enum.Parse<MenuManager.Screens>(p[1]), Screen);
+                Back(2.5f);
+                Assert.Equal(MenuManager.Screens.Main, Screen);
+            }
+
+            Click("MenuManager/MainMenu/Panel/btnGameCenter");
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.True(GameCenterManager.IsLoggedIn());
+            Click("MenuManager/MainMenu/Panel/btnGameCenter");
+            Assert.Equal(MenuManager.Screens.PGS, Screen);
+            Click("MenuManager/PGSPopup/Panel/btnAchievements");
+            Click("MenuManager/PGSPopup/Panel/btnLeaderboards");
+            Assert.True(Logged("Social platform show achievements UI") && Logged("Social: leaderboards shown"));
+            Click("MenuManager/PGSPopup/Panel/btnClose", 2.5f);
+
+            // A button of a menu that is closing takes no press.
+            Click("MenuManager/MainMenu/Panel/btnMoreGames", 0.1f);
+            GameHost.Click("MenuManager/PGSPopup/Panel/btnAchievements");
+            Assert.Equal(1, Log.Count(l => l.Contains("Social platform show achievements UI")));
+            Assert.True(Logged("Chartboost more apps shown"));
+            Assert.False(MenuManager.canQuit);
+            GameHost.Wait(2);
+            Assert.True(MenuManager.canQuit);
+            Click("MenuManager/MainMenu/Panel/btnAchievements");
+            Assert.Equal(2, Log.Count(l => l.Contains("Social platform show achievements UI")));
+            Assert.Empty(Errors);
+        }
+
+        [Fact]
+        public void BadgesFollowTheSaveAndTheGiftComesWhenDue()
+        {
+            NewSave();
+            ToMainMenu();
+            Assert.False(GameHost.FindPath("MenuManager/MainMenu/Panel/btnUpgrades/newSign").activeSelf);
+            Assert.False(GameHost.FindPath("MenuManager/MainMenu/Panel/btnMissions/newSign").activeSelf);
+            Assert.True(GameHost.FindPath("MenuManager/MainMenu/Panel/btnSkin/newSign").activeSelf);
+
+            State.Experience = 100;
+            State.Coins = 1000;
+            MissionManager.Instance.GetMission("MissionCompleteTutorial").CurrentState = GameFramework.Mission.State.CompleteAndHasReward;
+            for (int s = 0; s < 2; s++)
+            {
+                for (int v = 0; v < 3; v++) SkinsManager.Instance.SetSkinWatched(s, v);
+            }
+            State.LastDailyBonusPlayTime = DateTime.Now.AddHours(-25).Ticks;
+            StoreDataSingleton.GetInstance().StoreDataPool.Dump();
+            Restart();
+            GameHost.Wait(3);
+            Assert.Equal(MenuManager.Screens.Gift, Screen);
+            Assert.True(State.Coins > 1000 || State.Battery > 6);
+            Click("MenuManager/GiftPopup/Panel/btnContinue", 2);
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.True(GameHost.FindPath("MenuManager/MainMenu/Panel/btnUpgrades/newSign").activeSelf);
+            Assert.True(GameHost.FindPath("MenuManager/MainMenu/Panel/btnMissions/newSign").activeSelf);
+            Assert.False(GameHost.FindPath("MenuManager/MainMenu/Panel/btnSkin/newSign").activeSelf);
+            Assert.False(GiftMenu.IsAvailable());
+        }
+    
+        static bool Shown(string path)
+        {
+            return Find<UnityEngine.UI.Image>(path).enabled;
+        }
+
+        [Fact]
+        public void SettingsToggleSoundAndMusicAndKeepThem()
+        {
+            NewSaveAfterTutorial();
+            Click("MenuManager/MainMenu/Panel/btnSettings");
+            string panel = "MenuManager/SettingsMenu/Panel/";
+            Assert.True(Shown(panel + "toggleSound_on") && !Shown(panel + "toggleSound_off"));
+            Log.Clear();
+            Click(panel + "toggleSound_on");
+            Assert.Contains("[sound] Button_Press", Log);
+            Click(panel + "toggleMusic_on");
+            Assert.True(SoundManager.GetSoundMuted() && SoundManager.GetMusicMuted());
+            Assert.True(Shown(panel + "toggleSound_off") && !Shown(panel + "toggleSound_on"));
+            Assert.True(Shown(panel + "toggleMusic_off") && !Shown(panel + "toggleMusic_on"));
+            Click(panel + "toggleMusic_off");
+            Assert.False(SoundManager.GetMusicMuted());
+
+            QuitAndRestart();
+            ToMainMenu();
+            Click("MenuManager/MainMenu/Panel/btnSettings");
+            Assert.True(Shown(panel + "toggleSound_off") && Shown(panel + "toggleMusic_on"));
+            Log.Clear();
+            Click(panel + "toggleSound_off");
+            Assert.False(SoundManager.GetSoundMuted());
+            Assert.DoesNotContain("[sound] Button_Press", Log);
+        }
+
+        [Fact]
+        public void SettingsLinksRestoreAndPlayServices()
+        {
+            NewSaveAfterTutorial();
+            Click("MenuManager/MainMenu/Panel/btnSettings");
+            string panel = "MenuManager/SettingsMenu/Panel/";
+            int coins = State.Coins;
+            Click(panel + "btnRestore");
+            Assert.True(Logged("[billing] restore ended: nothing to restore"));
+            Assert.Equal(coins, State.Coins);
+            Assert.False(State.IsCoinMultiplierEnabled);
+            Click(panel + "btnFacebook");
+            Click(panel + "btnMoreGames");
+            Assert.True(Logged("OpenURL: https://www.facebook.com/") && Logged("OpenURL: market://search"));
+
+            Click(panel + "btnGpsConnect");
+            Assert.True(GameCenterManager.IsLoggedIn());
+            Click(panel + "btnGpsAchievements");
+            Click(panel + "btnGpsLeaderboards");
+            Assert.True(Logged("Social platform show achievements UI") && Logged("Social: leaderboards shown"));
+            GameHost.FindPath(panel + "btnGpsDisconnect").SetActive(true);
+            Click(panel + "btnGpsDisconnect", 0.5f);
+            Assert.False(GameCenterManager.IsLoggedIn());
+            Assert.Equal(0, PlayerPrefs.GetInt("GameCenterLoginOnStart", 1));
+            Assert.True(GameHost.FindPath(panel + "btnGpsDisconnect").activeSelf);
+            GameHost.Wait(1);
+            Assert.False(GameHost.FindPath(panel + "btnGpsDisconnect").activeSelf);
+            Assert.True(GameHost.FindPath(panel + "btnGpsConnect").activeSelf);
+            Assert.Empty(Errors);
+        }
+    }
+}
