@@ -165,5 +165,68 @@ namespace Tests
             Assert.True(GameHost.FindPath(panel + "btnGpsConnect").activeSelf);
             Assert.Empty(Errors);
         }
+    
+        [Fact]
+        public void EachLanguageCardSwitchesTheTextsAndTheChoiceIsKept()
+        {
+            NewSaveAfterTutorial();
+            Click("MenuManager/MainMenu/Panel/btnSettings");
+            Click("MenuManager/SettingsMenu/Panel/btnLanguage");
+            Assert.Equal(MenuManager.Screens.Language, Screen);
+            string grid = "MenuManager/LanguageMenu/Panel/language_scroll/Viewport/languageItems_grid/card_languageItem_";
+            Assert.True(Find<Animator>(grid + "uk").GetBool("isSelected"));
+
+            string[] cards = { "uk", "ru", "fr", "it", "ge", "es", "pt", "ja", "ko", "ch" };
+            var seen = new System.Collections.Generic.HashSet<string>();
+            foreach (var card in cards)
+            {
+                Click(grid + card, 0.1f);
+                Assert.True(Find<Animator>(grid + card).GetBool("isSelected"));
+                Assert.Equal(1, cards.Count(c => Find<Animator>(grid + c).GetBool("isSelected")));
+                Assert.True(seen.Add(I2.Loc.ScriptLocalization.Get("mission_complete")));
+            }
+            Assert.Equal("Chinese", I2.Loc.LocalizationManager.CurrentLanguage);
+            Click(grid + "ru");
+            Assert.Equal("Russian", I2.Loc.LocalizationManager.CurrentLanguage);
+            var boosterHint = GameHost.FindPath("MenuManager/BoostMenu");
+            boosterHint.SetActive(true);
+            Assert.Equal("Нажмите, чтобы начать", Text("MenuManager/BoostMenu/Text"));
+            boosterHint.SetActive(false);
+
+            Back(2.5f);
+            Assert.Equal(MenuManager.Screens.Settings, Screen);
+            Click("MenuManager/SettingsMenu/Panel/btnLanguage");
+            Assert.True(Find<Animator>(grid + "ru").GetBool("isSelected"));
+            Assert.False(Find<Animator>(grid + "ch").GetBool("isSelected"));
+
+            QuitAndRestart();
+            ToMainMenu();
+            Assert.Equal("Russian", I2.Loc.LocalizationManager.CurrentLanguage);
+            Click("MenuManager/MainMenu/Panel/btnMissions");
+            Assert.Equal("Выполните предыдущие задания, чтобы открыть это.", I2.Loc.ScriptLocalization.Get("mission_locked_description"));
+            Assert.StartsWith("Пролетите", Text("MenuManager/MissionMenu/Panel/missionDisclamerText"));
+        }
+
+        [Fact]
+        public void HelpAndCreditsOpenScrollAndGoBack()
+        {
+            NewSaveAfterTutorial();
+            Click("MenuManager/MainMenu/Panel/btnSettings");
+            Find<UnityEngine.UI.ScrollRect>("MenuManager/HelpMenu/Panel/scrollText").verticalNormalizedPosition = 0.3f;
+            Click("MenuManager/SettingsMenu/Panel/btnHelp");
+            Assert.Equal(MenuManager.Screens.Help, Screen);
+            Assert.Equal(1f, Find<UnityEngine.UI.ScrollRect>("MenuManager/HelpMenu/Panel/scrollText").verticalNormalizedPosition);
+            Back();
+            Assert.Equal(MenuManager.Screens.Settings, Screen);
+
+            Click("MenuManager/SettingsMenu/Panel/btnCredits");
+            Assert.Equal(MenuManager.Screens.Credits, Screen);
+            Assert.StartsWith("Version " + Application.version, Text("MenuManager/CreditsMenu/Panel/scrollText/ViewPort/creditsText"));
+            Assert.True(Logged("menu_settings_about_open"));
+            Back();
+            Assert.Equal(MenuManager.Screens.Settings, Screen);
+            Back();
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+        }
     }
 }
