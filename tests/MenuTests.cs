@@ -228,5 +228,164 @@ namespace Tests
             Back();
             Assert.Equal(MenuManager.Screens.Main, Screen);
         }
+    
+        [Fact]
+        public void RatePromptComesOnTheFifthReturnAndNotAgainAfterRating()
+        {
+            NewSave();
+            TutorialDone();
+            Restart();
+            ToMainMenu();
+            for (int i = 0; i < 3; i++)
+            {
+                Click("MenuManager/MainMenu/Panel/btnMissions");
+                Back(2.5f);
+                Assert.Equal(MenuManager.Screens.Main, Screen);
+            }
+            Click("MenuManager/MainMenu/Panel/btnMissions");
+            Back(2.5f);
+            Assert.Equal(MenuManager.Screens.Rate, Screen);
+            Back(2.5f);
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.True(Logged("rate_game_REFUSE"));
+
+            RateMenu.ResetRateParameters();
+            for (int i = 0; i < 5; i++)
+            {
+                Click("MenuManager/MainMenu/Panel/btnSettings");
+                Back(2.5f);
+            }
+            Assert.Equal(MenuManager.Screens.Rate, Screen);
+            Click("MenuManager/RatePopup/Panel/btnRate", 2.5f);
+            Assert.True(Logged("OpenURL: market://details?id=" + Application.bundleIdentifier));
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+            for (int i = 0; i < 12; i++)
+            {
+                Click("MenuManager/MainMenu/Panel/btnSettings");
+                Back(2.5f);
+                Assert.Equal(MenuManager.Screens.Main, Screen);
+            }
+        }
+
+        [Fact]
+        public void BackKeyFollowsEachMenuAndQuitsFromTheMainMenu()
+        {
+            NewSaveAfterTutorial();
+            Click("MenuManager/MainMenu/Panel/btnUpgrades");
+            Click("MenuManager/UpgradesMenu/Panel/btnLocked");
+            Assert.Equal(MenuManager.Screens.Upgrades, Screen);
+            Click("MenuManager/CurrencyMenu/btnShop");
+            Assert.Equal(MenuManager.Screens.Shop, Screen);
+            Back();
+            Assert.Equal(MenuManager.Screens.Upgrades, Screen);
+            Back(2.5f);
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Click("MenuManager/MainMenu/Panel/btnSettings");
+            Click("MenuManager/SettingsMenu/Panel/btnLanguage");
+            Back();
+            Assert.Equal(MenuManager.Screens.Settings, Screen);
+            Back(2.5f);
+
+            Click("MenuManager/MainMenu/Panel/btnMoreGames", 0.2f);
+            Back(0.1f);
+            Assert.False(Engine.HasQuit);
+            GameHost.Wait(1.5f);
+            GameHost.Key(KeyCode.Escape);
+            GameHost.Frames(2);
+            Assert.True(Engine.HasQuit);
+            Assert.True(System.IO.File.Exists(iCloud.CloudFile));
+        }
+
+        [Fact]
+        public void CheatPanelPagesChangeTheSave()
+        {
+            NewSave();
+            ToMainMenu();
+            Assert.False(GameHost.Gui("battery +10"));
+            Assert.True(GameHost.Gui("Cheats"));
+            Assert.True(State.IsPlayerUseCheats);
+            GameHost.Gui("battery +10");
+            GameHost.Gui("coins +1000");
+            GameHost.Gui("exp +100");
+            GameHost.Frames(1);
+            Assert.Equal(16, State.Battery);
+            Assert.Equal(1000, State.Coins);
+            Assert.Contains("Level= 2", GUILayout.LastFrame);
+            Assert.Contains("coins: 1000  batteries: 16  level: 2", GameHost.Show());
+            GameHost.Wait(0.5f);
+            Assert.Equal("1000", Text("MenuManager/CurrencyMenu/CoinsText"));
+
+            GameHost.Gui("Cheats");
+            Assert.Contains("Missions:", GUILayout.LastFrame);
+            GameHost.Gui("Complete current mission");
+            Assert.Equal(GameFramework.Mission.State.CompleteAndHasReward, MissionManager.Instance.GetMission("MissionCompleteTutorial").CurrentState);
+            GameHost.Gui("Cheats");
+            GameHost.Gui("Upgrade Magnet");
+            Assert.Equal(1, UpgradeManager.GetCurrentUpgradeLevel(Upgrade.UpgradeType.Magnet));
+            GameHost.Gui("Reset Upgrades");
+            Assert.Equal(0, UpgradeManager.GetCurrentUpgradeLevel(Upgrade.UpgradeType.Magnet));
+            GameHost.Gui("Cheats");
+            GameHost.Gui("Show FPS");
+            GameHost.Wait(1.2f);
+            Assert.StartsWith("FPS = 60", Text("Debug/FPSMeter"));
+            GameHost.Gui("Show gift");
+            Assert.Equal(MenuManager.Screens.Gift, Screen);
+            GameHost.Gui("Cheats");
+            Assert.Equal(new[] { "[Cheats]", "!cheated game" }, GUILayout.LastFrame);
+
+            GameHost.Gui("Cheats");
+            GameHost.Gui("reset progress");
+            GameHost.Frames(1);
+            Assert.True(Engine.HasQuit);
+            Restart();
+            Assert.Equal(0, State.Coins);
+            Assert.False(State.IsPlayerUseCheats);
+        }
+
+        [Fact]
+        public void BotPlaysARunAndTheTimeScaleIsApplied()
+        {
+            NewSaveAfterTutorial();
+            var cheats = Find<CheatsManager>("Debug");
+            cheats.TimeScale = 2;
+            float before = Time.time;
+            GameHost.Wait(1);
+            Assert.Equal(before + 2, Time.time, 1);
+            cheats.TimeScale = 1;
+
+            GameHost.Tap(540, 960);
+            GameHost.Wait(8);
+            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            GameHost.Gui("Cheats");
+            GameHost.Gui("Bot");
+            GameHost.Wait(2);
+            Assert.False(PlayerController.Instance.IsFlyStarted());
+            GameHost.Tap(540, 960);
+            GameHost.Wait(20);
+            Assert.True(PlayerController.Instance.IsGodMode);
+            Assert.True(PlayerController.Instance.IsFlyStarted());
+            Assert.Equal(MenuManager.Screens.Game, Screen);
+            Assert.True(SessionStatsManager.Instance.SessionStats.Blocks > 15);
+        }
+
+        [Fact]
+        public void InterstitialComesAfterNinetySecondsAndTheFpsMeterCounts()
+        {
+            NewSaveAfterTutorial();
+            Click("MenuManager/MainMenu/Panel/btnSettings");
+            Back(2.5f);
+            Assert.False(Logged("Ogury interstitial requested"));
+
+            typeof(MainMenu).GetField("_lastAdsShownTime", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(null, DateTime.Now.AddSeconds(-91));
+            Click("MenuManager/MainMenu/Panel/btnSettings");
+            Back(0.7f);
+            Assert.True(Logged("Ogury found no ad"));
+            Assert.True(Logged("Chartboost interstitial shown"));
+            Assert.False(MenuManager.canQuit);
+            GameHost.Wait(1);
+            Assert.True(Logged("Chartboost interstitial dismissed"));
+            Assert.True(MenuManager.canQuit);
+        }
     }
 }
