@@ -143,16 +143,16 @@ namespace Host
             }
         }
 
-        /// <summary>A wall piece of one block (three units high) with the corridor edges it makes.</summary>
+        /// <summary>A wall piece of one block (three units high): solid from the corridor's edges outwards.</summary>
         static GameObject Wall(string name, float leftEdge, float rightEdge)
         {
             var wall = Obj(null, name);
-            foreach (var side in new[] { ("left", leftEdge - 0.5f), ("right", rightEdge + 0.5f) })
+            foreach (var side in new[] { ("left", leftEdge - 3f), ("right", rightEdge + 3f) })
             {
                 var edge = Obj(wall.transform, side.Item1, typeof(BoxCollider2D));
                 edge.tag = "tube";
                 edge.transform.localPosition = new Vector3(side.Item2, 1.5f, 0);
-                edge.GetComponent<BoxCollider2D>().size = new Vector2(1, 3);
+                edge.GetComponent<BoxCollider2D>().size = new Vector2(6, 3);
             }
             return wall;
         }

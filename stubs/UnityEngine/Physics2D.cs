@@ -247,7 +247,7 @@ namespace UnityEngine
 
         static void Notify(Collider2D c, string message, object arg)
         {
-            if (c._destroyed) return;
+            if (c._destroyed || !c._go.activeInHierarchy) return;
             Engine.SendMessage(c._go, message, arg, true, false);
             var body = c.attachedRigidbody;
             if (body != null && body._go != c._go && !body._destroyed) Engine.SendMessage(body._go, message, arg, true, false);
