@@ -70,7 +70,7 @@ namespace Tests
             Assert.True(MenuManager.canQuit);
             Click("MenuManager/MainMenu/Panel/btnAchievements");
             Assert.Equal(2, Log.Count(l => l.Contains("Social platform show achievements UI")));
-            Assert.Empty(Errors);
+            AssertNoErrors();
         }
 
         [Fact]
@@ -163,7 +163,7 @@ namespace Tests
             GameHost.Wait(1);
             Assert.False(GameHost.FindPath(panel + "btnGpsDisconnect").activeSelf);
             Assert.True(GameHost.FindPath(panel + "btnGpsConnect").activeSelf);
-            Assert.Empty(Errors);
+            AssertNoErrors();
         }
     
         [Fact]

@@ -18,7 +18,7 @@ namespace Tests
             Assert.True(IsOpen("CurrencyMenu"));
             Assert.False(GameHost.FindPath("MenuManager/blackCanvas").activeSelf);
             Assert.Equal("6", Text("MenuManager/CurrencyMenu/BatteryText"));
-            Assert.Empty(Errors);
+            AssertNoErrors();
         }
     }
 }

@@ -96,6 +96,17 @@ namespace Tests
             return GameHost.FindPath(path).GetComponent<T>();
         }
 
+        /// <summary>Any active object of the scene that has the component.</summary>
+        public static T FindAny<T>() where T : Component
+        {
+            return Engine.SceneObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+        }
+
+        public static int CountActive<T>() where T : Component
+        {
+            return Engine.SceneObjects.Count(o => o.activeInHierarchy && o.GetComponent<T>() != null);
+        }
+
         public static string Text(string path)
         {
             return Find<TMPro.TMP_Text>(path).text;
@@ -115,5 +126,10 @@ namespace Tests
         }
 
         public static IEnumerable<string> Errors { get { return Engine.Errors; } }
+
+        public static void AssertNoErrors()
+        {
+            Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors.Take(2)));
+        }
     }
 }

@@ -114,10 +114,10 @@ namespace DG.Tweening
             _position += dt;
             float k = duration <= 0 ? 1f : Math.Min(1f, _position / duration);
             Apply(Easing.Evaluate(ease, k));
-            onUpdate?.Invoke();
+            Callback(onUpdate);
             if (k < 1f) return false;
             complete = true;
-            onComplete?.Invoke();
+            Callback(onComplete);
             return true;
         }
 
@@ -132,7 +132,7 @@ namespace DG.Tweening
             }
             _position = local - delay;
             Apply(Easing.Evaluate(ease, duration <= 0 ? 1f : Math.Min(1f, _position / duration)));
-            onUpdate?.Invoke();
+            Callback(onUpdate);
         }
 
         internal void Finish()
@@ -146,10 +146,24 @@ namespace DG.Tweening
             _position = duration;
             Apply(1f);
             complete = true;
-            onComplete?.Invoke();
+            Callback(onComplete);
         }
 
         internal float FullDuration { get { return delay + duration; } }
+
+        /// <summary>Safe mode: an error inside a callback is logged as a warning and the tween goes on.</summary>
+        internal static void Callback(TweenCallback callback)
+        {
+            if (callback == null) return;
+            try
+            {
+                callback();
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("DOTween: an error inside a tween callback was taken care of: " + e.Message);
+            }
+        }
     }
 
     public sealed class Tweener : Tween
@@ -158,9 +172,24 @@ namespace DG.Tweening
         internal Action<float> apply;
         internal Action from;
 
-        internal override void Begin() { begin?.Invoke(); }
+        internal override void Begin() { Safely(begin); }
 
-        internal override void Apply(float eased) { apply?.Invoke(eased); }
+        internal override void Apply(float eased) { Safely(() => apply?.Invoke(eased)); }
+
+        /// <summary>Safe mode: a getter or setter that fails, as on a destroyed object, kills the tween.</summary>
+        void Safely(Action action)
+        {
+            if (killed) return;
+            try
+            {
+                action?.Invoke();
+            }
+            catch (NullReferenceException)
+            {
+                killed = true;
+                Debug.LogWarning("DOTween: a tween's target is gone, so the tween was killed");
+            }
+        }
     }
 
     public sealed class Sequence : Tween
