@@ -108,5 +108,70 @@ namespace Tests
             Assert.True(IsOpen("BoostMenu"));
             AssertNoErrors();
         }
+    
+        [Fact]
+        public void TapsJumpSideToSideAndSwipesDashUntilTheEnergyRunsOut()
+        {
+            ToBoosters();
+            var body = Hero.GetComponent<Rigidbody2D>();
+            GameHost.Tap(540, 960);
+            GameHost.Frames(2);
+            Assert.True(body.velocity.x < 0);
+            Assert.True(Hero.IsFlyStarted());
+            GameHost.Wait(0.4f);
+            GameHost.Tap(540, 960);
+            GameHost.Frames(2);
+            Assert.True(body.velocity.x > 0);
+            GameHost.Wait(0.5f);
+            Assert.Equal(MenuManager.Screens.Game, Screen);
+
+            int energy = Hero.Energy;
+            GameHost.Swipe(540, 300, 540, 700);
+            Assert.Equal(energy - 1, Hero.Energy);
+            Assert.True(body.velocity.y > 15);
+            GameHost.Swipe(540, 300, 540, 350);
+            Assert.Equal(energy - 1, Hero.Energy);
+            GameHost.Wait(0.5f);
+            for (int i = 1; i < energy; i++)
+            {
+                GameHost.Key(KeyCode.S);
+                GameHost.Wait(0.3f);
+            }
+            Assert.Equal(0, Hero.Energy);
+            Assert.Equal(energy, Stats.Dash);
+            Assert.False(GameHost.FindPath("MenuManager/NoEnergyText").activeSelf);
+            GameHost.Key(KeyCode.S);
+            Assert.True(GameHost.FindPath("MenuManager/NoEnergyText").activeSelf);
+            Assert.True(Logged("[sound] Energy_Ends"));
+
+            float start = Hero.transform.position.y;
+            Climb(12);
+            Assert.True(Hero.transform.position.y > start + 20);
+            Assert.Contains("run: height " + Stats.Blocks + "  coins " + Stats.Coins + "  lives " + Hero.Life + "  energy " + Hero.Energy, GameHost.Show());
+        }
+
+        [Fact]
+        public void TheLevelIsBuiltAheadAndClearedBehind()
+        {
+            ToBoosters();
+            new DynamicLevelGenerator.RandomHelper(7);
+            Hero.IsGodMode = true;
+            Find<CheatsManager>("Debug").IsBotEnabled = true;
+            var seen = new System.Collections.Generic.HashSet<string>();
+            for (int second = 0; second < 60; second++)
+            {
+                GameHost.Wait(1);
+                foreach (Transform t in PoolManager.Pools["Tunnel"]) seen.Add(t.name);
+                if (GameHost.FindPath("Playground/Monsters").transform.childCount > 0) seen.Add("monster");
+                if (GameHost.FindPath("Playground/Entities").transform.childCount > 0) seen.Add("energy");
+                if (Coin.AllCoins.Count > 0) seen.Add("coin");
+            }
+            Assert.Subset(seen, new System.Collections.Generic.HashSet<string> { "tunnel", "Jumper", "laser", "monster", "energy", "coin" });
+            float hero = Hero.transform.position.y;
+            var walls = PoolManager.Pools["Walls"].Select(t => t.position.y).ToList();
+            Assert.True(walls.Max() > hero + 20);
+            Assert.True(walls.Min() > hero - 120, "lowest wall " + walls.Min() + " hero " + hero);
+            Assert.True(Playground.Instance.GetLevelGenerator().GetGeneratedBlocksCount() > Stats.Blocks);
+        }
     }
 }
