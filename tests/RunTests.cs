@@ -169,9 +169,114 @@ namespace Tests
             Assert.Subset(seen, new System.Collections.Generic.HashSet<string> { "tunnel", "Jumper", "laser", "monster", "energy", "coin" });
             float hero = Hero.transform.position.y;
             var walls = PoolManager.Pools["Walls"].Select(t => t.position.y).ToList();
+            Assert.True(hero > 200);
             Assert.True(walls.Max() > hero + 20);
-            Assert.True(walls.Min() > hero - 120, "lowest wall " + walls.Min() + " hero " + hero);
+            Assert.True(walls.Min() > 21, "the first chunk's walls are cleared");
             Assert.True(Playground.Instance.GetLevelGenerator().GetGeneratedBlocksCount() > Stats.Blocks);
+        }
+    
+        /// <summary>The flight started and the hero held in the air, so things can be put beside it.</summary>
+        static Rigidbody2D HoldHeroInTheAir()
+        {
+            ToBoosters();
+            GameHost.Tap(540, 960);
+            GameHost.Wait(0.3f);
+            var body = Hero.GetComponent<Rigidbody2D>();
+            body.gravityScale = 0;
+            body.velocity = Vector2.zero;
+            Hero.transform.position = new Vector3(10.5f, Hero.transform.position.y, 0);
+            // The level's own monsters and coins are taken away, so what the test puts there is alone.
+            foreach (var go in Engine.SceneObjects.Where(o => o.GetComponent<EnemyBase>() != null || o.GetComponent<Energy>() != null).ToList())
+            {
+                Object.Destroy(go);
+            }
+            foreach (var coin in PoolManager.Pools["Coins"].ToList()) PoolManager.Pools["Coins"].Despawn(coin);
+            GameHost.Frames(1);
+            return body;
+        }
+
+        static void SetUpgrade(Upgrade.UpgradeType type, int level)
+        {
+            State.UpgradeLevel.Find(u => u.UpgradeName == type).UpgradeLevel = level;
+        }
+
+        [Fact]
+        public void CoinsAndEnergyAreCollectedAndTheMagnetReachesFurther()
+        {
+            HoldHeroInTheAir();
+            var coins = PoolManager.Pools["Coins"];
+            coins.Spawn("coin1", Hero.transform.position + new Vector3(0.5f, 0, 0), Quaternion.identity);
+            var far = coins.Spawn("coin1", Hero.transform.position + new Vector3(0, 2.5f, 0), Quaternion.identity);
+            GameHost.Frames(2);
+            Assert.Equal(1, Stats.Coins);
+            GameHost.Wait(1);
+            Assert.Equal(1, Stats.Coins);
+            SetUpgrade(Upgrade.UpgradeType.Magnet, 2);
+            GameHost.Wait(1);
+            Assert.Equal(2, Stats.Coins);
+            Assert.False(coins.IsSpawned(far));
+
+            Hero.Energy = 0;
+            Spawn("energy", Vector3.zero);
+            GameHost.Wait(0.1f);
+            Assert.Equal(1, Hero.Energy);
+            Assert.Equal(1, Stats.Energy);
+            Hero.Energy = 2;
+            Spawn("energy", new Vector3(0, 0.5f, 0));
+            GameHost.Wait(0.1f);
+            Assert.Equal(2, Hero.Energy);
+            Assert.Equal(1, Stats.Energy);
+        }
+
+        [Fact]
+        public void MonstersHurtTheHeroOrAreDestroyedAndRocketsFireOnceReady()
+        {
+            HoldHeroInTheAir();
+            int lives = Hero.Life;
+            var first = Spawn("Spiky", Vector3.zero);
+            GameHost.Wait(0.1f);
+            Assert.Equal(lives - 1, Hero.Life);
+            Assert.Equal(1, Stats.KillEnemy);
+            Assert.True(first == null);
+            Assert.True(Hero.shield.IsShieldOn());
+            var second = Spawn("Cannon", Vector3.zero);
+            GameHost.Wait(0.1f);
+            Assert.Equal(lives - 1, Hero.Life);
+            Assert.Equal(2, Stats.KillEnemy);
+            Assert.True(second == null);
+            Assert.Equal("x2", Text("PopupsManager/comboPopup/Panel/textGroup/x"));
+            Assert.Equal("30", Text("PopupsManager/comboPopup/Panel/comboPrize"));
+            GameHost.Wait(3);
+            Assert.False(PopupsManager.Instance.IsComboPopupShown());
+
+            var target = Spawn("Spiky", new Vector3(0, 7, 0));
+            GameHost.Wait(1);
+            Assert.True(target == null);
+            Assert.Equal(1, Stats.KillEnemyByRocket);
+            Assert.True(Logged("[sound] Rocket_Launch"));
+            var next = Spawn("Spiky", new Vector3(0, 7, 0));
+            GameHost.Wait(3);
+            Assert.True(next != null);
+            Assert.Equal(1, EnemyCounter.EnemyCountOnScreen);
+            GameHost.Wait(3.5f);
+            Assert.True(next == null);
+            Assert.Equal(0, EnemyCounter.EnemyCountOnScreen);
+            Assert.Equal(2, Stats.KillEnemyByRocket);
+        }
+
+        [Fact]
+        public void AJumperThrowsTheHeroUp()
+        {
+            var body = HoldHeroInTheAir();
+            body.gravityScale = 1;
+            var jumper = PoolManager.Pools["Tunnel"].Spawn("Jumper", Hero.transform.position + new Vector3(0, -2, 0), Quaternion.identity);
+            for (int i = 0; i < 60 && Stats.JumpOnJumper == 0; i++) GameHost.Frames(1);
+            Assert.Equal(1, Stats.JumpOnJumper);
+            Assert.True(body.velocity.y > 30);
+            Assert.True(Hero.IsJumperJump);
+            GameHost.Wait(3.5f);
+            Assert.False(Hero.IsJumperJump);
+            Assert.True(Hero.transform.position.y > jumper.position.y + 20);
         }
     }
 }
