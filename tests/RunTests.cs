@@ -278,5 +278,84 @@ namespace Tests
             Assert.False(Hero.IsJumperJump);
             Assert.True(Hero.transform.position.y > jumper.position.y + 20);
         }
+    
+        [Fact]
+        public void AfterALevelTheBossComesAndItsDeathGivesTheBonusStage()
+        {
+            ToBoosters();
+            Hero.IsGodMode = true;
+            var bot = Find<CheatsManager>("Debug");
+            bot.IsBotEnabled = true;
+            var generator = Playground.Instance.GetLevelGenerator();
+            for (int i = 0; i < 240 && !Boss.IsActive(); i++) GameHost.Wait(0.5f);
+            Assert.True(Boss.IsActive());
+            Assert.Equal(DynamicLevelGenerator.State.Boss, generator.CurState);
+            bot.IsBotEnabled = false;
+            Assert.Equal(1, Playground.Instance.StageMultiplier);
+
+            Hero.z_dashwave = true;
+            for (int hit = 0; hit < 3; hit++)
+            {
+                Assert.False(Boss.Instance.IsDead());
+                int life = Boss.Instance.boss_life;
+                Hero.CanDamageBoss = true;
+                Boss.Instance.OnHitByHero(null);
+                Boss.Instance.OnHitByHero(null);
+                Assert.Equal(life - 1, Boss.Instance.boss_life);
+            }
+            Assert.True(Boss.Instance.IsDead());
+            Assert.Equal(1, Stats.KillBoss);
+            GameHost.Wait(2);
+            Assert.False(Boss.IsActive());
+            Assert.Equal(DynamicLevelGenerator.State.CoinBonus, generator.CurState);
+            Assert.Equal(2, Playground.Instance.StageMultiplier);
+            Assert.Equal("Stage 2", Text("PopupsManager/stagePopup/Panel/windowHeaderText"));
+            Assert.Equal("Coins x2", Text("PopupsManager/stagePopup/Panel/coinsText"));
+            int coins = Stats.Coins;
+            Hero.AddCoins(1, true);
+            Assert.Equal(coins + 2, Stats.Coins);
+        }
+
+        [Fact]
+        public void TheBestHeightMarkerAndTheLaserWarningShowAndTheLaserKills()
+        {
+            NewSave();
+            State.BestDistance = 40;
+            StoreDataSingleton.GetInstance().StoreDataPool.Dump();
+            TutorialDone();
+            PlayerPrefs.SetInt("Rated", 1);
+            PlayerPrefs.SetString("RatedVersion", Application.version);
+            Restart();
+            ToMainMenu();
+            GameHost.Tap(540, 960);
+            GameHost.Wait(7.5f);
+            GameHost.Tap(540, 960);
+            GameHost.Wait(0.5f);
+            GameHost.Tap(540, 960);
+            GameHost.Wait(0.3f);
+            var marker = PoolManager.Pools["Utils"].Single();
+            Assert.Equal(120, marker.position.y);
+            Assert.Equal("40m", Text("Pools/Utils/bestHeightMenu/Panel/bestDistValue"));
+
+            var body = Hero.GetComponent<Rigidbody2D>();
+            body.gravityScale = 0;
+            body.velocity = Vector2.zero;
+            var blaze = Find<UnityEngine.UI.Image>("BoostHelpers/LazerBlaze/blaze");
+            Hero.transform.position = new Vector3(10.5f, Laser.Instance.transform.position.y + 14, 0);
+            GameHost.Wait(0.2f);
+            Assert.Equal(0, blaze.color.a);
+            GameHost.Wait(1.5f);
+            Assert.False(Laser.Instance.IsWaiting);
+            Assert.True(blaze.color.a > 0.3f);
+            for (int i = 0; i < 40 && Screen != MenuManager.Screens.Revive; i++) GameHost.Wait(0.25f);
+            Assert.Equal(MenuManager.Screens.Revive, Screen);
+            Assert.True(Hero.IsPlayerDead);
+            Assert.True(Logged("[sound] lazer"));
+            Assert.Equal(0, blaze.color.a);
+
+            Hero.transform.position = new Vector3(10.5f, 300, 0);
+            GameHost.Frames(2);
+            Assert.Empty(PoolManager.Pools["Utils"]);
+        }
     }
 }
