@@ -357,5 +357,71 @@ namespace Tests
             GameHost.Frames(2);
             Assert.Empty(PoolManager.Pools["Utils"]);
         }
+    
+        [Fact]
+        public void BoostersAreBoughtFreeWithCoinsOrForAVideoAndActInTheRun()
+        {
+            ToBoosters(false);
+            Assert.Equal("Pick a booster before the flight! Tap to continue.", Text("PopupsManager/speechBubble/Panel/textSpeechBubble"));
+            Assert.True(CoreSettings.GamePause);
+            GameHost.Tap(540, 960);
+            GameHost.Wait(0.5f);
+            Assert.False(CoreSettings.GamePause);
+            Assert.False(Hero.IsFlyStarted());
+
+            string menu = "MenuManager/BoostMenu/Panel/", popup = "MenuManager/BoostPopup/Panel/";
+            Click(menu + "longShield");
+            Assert.Equal(MenuManager.Screens.BoosterPopup, Screen);
+            Assert.Equal("Strong Shield", Text(popup + "windowHeaderText"));
+            Assert.Equal("Free", Text(popup + "buttons/btnUpgradeBuy/upgradeCost"));
+            Assert.False(GameHost.FindPath(popup + "buttons/btnVideo").activeSelf);
+            Click(popup + "buttons/btnUpgradeBuy");
+            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.False(Find<UnityEngine.UI.Button>(menu + "longShield").interactable);
+            Assert.Equal(0, State.FreeBosterRapidReloadCount + State.FreeBosterDeadlyDashCount + State.FreeBosterRegenerationCount);
+
+            Click(menu + "rocketReload");
+            Assert.Equal("100", Text(popup + "buttons/btnUpgradeBuy/upgradeCost"));
+            Click(popup + "buttons/btnUpgradeBuy");
+            Assert.Equal(MenuManager.Screens.Shop, Screen);
+            GameHost.Key(KeyCode.Escape);
+            GameHost.Wait(1);
+            Assert.Equal(MenuManager.Screens.BoosterPopup, Screen);
+            float delay = Hero.CannonDelay;
+            Click(popup + "buttons/btnVideo", 0.2f);
+            Click(popup + "btnClose", 0.5f);
+            Assert.Equal(MenuManager.Screens.BoosterPopup, Screen);
+            GameHost.Wait(1.5f);
+            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.Equal(delay / 2, Hero.CannonDelay);
+
+            State.Coins = 300;
+            Click(menu + "regen");
+            Click(popup + "buttons/btnUpgradeBuy");
+            Assert.Equal(200, State.Coins);
+            Click(menu + "furtherDash");
+            Assert.Equal("200", Text(popup + "buttons/btnUpgradeBuy/upgradeCost"));
+            Click(popup + "buttons/btnUpgradeBuy");
+            Assert.Equal(0, State.Coins);
+            Assert.Equal(4, BoosterManagerSingleton.GetInstance().ActiveBoosters.Count);
+            Assert.True(GameHost.FindPath("BoostHelpers/Group/dashHelper").activeInHierarchy);
+
+            GameHost.Tap(540, 960);
+            GameHost.Wait(1);
+            Assert.Equal(MenuManager.Screens.Game, Screen);
+            GameHost.Swipe(540, 300, 540, 800);
+            Assert.True(Hero.GetComponent<Rigidbody2D>().velocity.y > 25);
+            Hero.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Hero.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            Hero.transform.position = new Vector3(10.5f, Laser.Instance.transform.position.y + 8, 0);
+            Laser.Instance.IsWaiting = true;
+            Hero.IsGodMode = true;
+            Hero.Life = 1;
+            Hero.shield.SetShieldForTime(3);
+            GameHost.Wait(5);
+            Assert.True(Hero.shield.IsShieldOn());
+            GameHost.Wait(6);
+            Assert.Equal(2, Hero.Life);
+        }
     }
 }
