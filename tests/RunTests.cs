@@ -423,5 +423,46 @@ namespace Tests
             GameHost.Wait(6);
             Assert.Equal(2, Hero.Life);
         }
+    
+        [Fact]
+        public void PauseAndResumeWithTheirTogglesAndTheAppGoingToTheBackground()
+        {
+            ToBoosters();
+            GameHost.Click("MenuManager/GameMenu/btnPause");
+            GameHost.Wait(1);
+            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            GameHost.Tap(540, 960);
+            GameHost.Wait(0.5f);
+            GameHost.Tap(1000, 1840);
+            GameHost.Wait(1);
+            Assert.Equal(MenuManager.Screens.Pause, Screen);
+            Assert.True(CoreSettings.GamePause);
+            var body = Hero.GetComponent<Rigidbody2D>();
+            Assert.Equal(Vector2.zero, body.velocity);
+            float y = Hero.transform.position.y;
+            Assert.StartsWith("Fly 50 m", Text("MenuManager/GamePauseMenu/Panel/missionDisclamerText"));
+            GameHost.Click("MenuManager/GamePauseMenu/Panel/toggleMusic_on");
+            GameHost.Click("MenuManager/GamePauseMenu/Panel/toggleSound_on");
+            Assert.True(SoundManager.GetMusicMuted() && SoundManager.GetSoundMuted());
+            Assert.True(Find<UnityEngine.UI.Image>("MenuManager/GamePauseMenu/Panel/toggleSound_off").enabled);
+            GameHost.Wait(2);
+            Assert.Equal(y, Hero.transform.position.y);
+            GameHost.Click("MenuManager/GamePauseMenu/Panel/btnResume");
+            GameHost.Wait(1);
+            Assert.Equal(MenuManager.Screens.Game, Screen);
+            Assert.False(CoreSettings.GamePause);
+            Assert.Equal(1, body.gravityScale);
+
+            GameHost.Run("pause", System.IO.TextWriter.Null);
+            GameHost.Wait(1);
+            Assert.Equal(MenuManager.Screens.Pause, Screen);
+            Assert.True(System.IO.File.Exists(iCloud.CloudFile));
+            GameHost.Run("resume", System.IO.TextWriter.Null);
+            GameHost.Wait(1);
+            Assert.Equal(MenuManager.Screens.Pause, Screen);
+            GameHost.Key(KeyCode.Escape);
+            GameHost.Wait(1);
+            Assert.Equal(MenuManager.Screens.Game, Screen);
+        }
     }
 }

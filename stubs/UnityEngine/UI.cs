@@ -110,8 +110,28 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; }
 
         GameObject _selected;
+        UnityEngine.UI.Button _pressed;
 
         public GameObject currentSelectedGameObject { get { return _selected; } }
+
+        /// <summary>A press and release over the same button clicks it.</summary>
+        void Update()
+        {
+            if (Input.GetMouseButtonDown(0)) _pressed = ButtonUnderPointer();
+            if (Input.GetMouseButtonUp(0))
+            {
+                var button = ButtonUnderPointer();
+                if (button != null && button == _pressed) button.Press();
+                _pressed = null;
+            }
+        }
+
+        UnityEngine.UI.Button ButtonUnderPointer()
+        {
+            var hits = new List<RaycastResult>();
+            RaycastAll(new PointerEventData(this) { position = Input.mousePosition }, hits);
+            return hits.Count == 0 ? null : hits[hits.Count - 1].gameObject.GetComponentInParent<UnityEngine.UI.Button>();
+        }
 
         void OnEnable() { current = this; }
 
