@@ -464,5 +464,101 @@ namespace Tests
             GameHost.Wait(1);
             Assert.Equal(MenuManager.Screens.Game, Screen);
         }
+    
+        /// <summary>Monsters meet the hero, held in the air, until the revive menu opens.</summary>
+        static void DieByMonsters()
+        {
+            for (int i = 0; i < 10 && Screen != MenuManager.Screens.Revive; i++)
+            {
+                var body = Hero.GetComponent<Rigidbody2D>();
+                body.gravityScale = 0;
+                body.velocity = Vector2.zero;
+                Laser.Instance.IsWaiting = true;
+                Hero.transform.position = new Vector3(10.5f, Laser.Instance.transform.position.y + 8, 0);
+                Spawn("Spiky", Vector3.zero);
+                GameHost.Wait(3.5f);
+            }
+            Assert.Equal(MenuManager.Screens.Revive, Screen);
+        }
+
+        [Fact]
+        public void DeathOpensTheReviveMenuAndBatteriesPayOneThenTwoThenFour()
+        {
+            HoldHeroInTheAir();
+            DieByMonsters();
+            string panel = "MenuManager/ReviveMenu/Panel/";
+            Assert.Equal("1", Text(panel + "buttons/btnBuyRevive/Text"));
+            Assert.True(GameHost.FindPath(panel + "buttons/btnVideo").activeSelf);
+            int timer = int.Parse(Text(panel + "textTimer"));
+            GameHost.Wait(1);
+            Assert.Equal(timer - 1, int.Parse(Text(panel + "textTimer")));
+            GameHost.Click(panel + "buttons/btnBuyRevive");
+            GameHost.Wait(2);
+            Assert.Equal(5, State.Battery);
+            Assert.False(Hero.IsPlayerDead);
+            Assert.Equal(MenuManager.Screens.Game, Screen);
+
+            GameHost.Wait(3);
+            DieByMonsters();
+            Assert.Equal("2", Text(panel + "buttons/btnBuyRevive/Text"));
+            Assert.False(GameHost.FindPath(panel + "buttons/btnVideo").activeSelf);
+            GameHost.Click(panel + "buttons/btnBuyRevive");
+            GameHost.Wait(5);
+            Assert.Equal(3, State.Battery);
+
+            DieByMonsters();
+            Assert.Equal("4", Text(panel + "buttons/btnBuyRevive/Text"));
+            GameHost.Click(panel + "buttons/btnBuyRevive");
+            GameHost.Wait(1);
+            Assert.Equal(MenuManager.Screens.BatteriesPopup, Screen);
+            GameHost.Click("MenuManager/BuyBatteriesPopup/Panel/btnBuy");
+            GameHost.Wait(1);
+            Assert.True(Logged("[billing] purchase com.elnodor.dashmasters.batteries ended unpaid"));
+            Assert.Equal(3, State.Battery);
+            Assert.Equal(MenuManager.Screens.Revive, Screen);
+            Assert.Equal("4", Text(panel + "buttons/btnBuyRevive/Text"));
+
+            int blocks = Stats.Blocks;
+            GameHost.Click(panel + "buttons/btnClose");
+            GameHost.Wait(2);
+            Assert.Equal("death_go_drawn", GameManager.Instance.GetCurrentDeath());
+            GameHost.Wait(3);
+            Assert.Equal(MenuManager.Screens.Scores, Screen);
+            GameHost.Wait(8);
+            Assert.Equal(blocks.ToString(), Text("MenuManager/GameEnd/GameEnd/lower_part/distanceText"));
+            Assert.Equal(blocks, State.BestDistance);
+            Restart();
+            Assert.Equal(blocks, State.BestDistance);
+            Assert.Equal(3, State.Battery);
+        }
+
+        [Fact]
+        public void AVideoRevivesAndTheTimeoutClosesAndTheScoresDoubleTheCoinsForAVideo()
+        {
+            HoldHeroInTheAir();
+            DieByMonsters();
+            GameHost.Click("MenuManager/ReviveMenu/Panel/buttons/btnVideo");
+            GameHost.Wait(1.5f);
+            Assert.True(GameHost.FindPath("MenuManager/CountDownCanvas").activeSelf);
+            Assert.True(Hero.IsPlayerDead);
+            GameHost.Wait(5);
+            Assert.False(Hero.IsPlayerDead);
+            Assert.Equal(1, Stats.ReviveCount);
+
+            GameHost.Wait(3);
+            DieByMonsters();
+            Assert.False(GameHost.FindPath("MenuManager/ReviveMenu/Panel/buttons/btnVideo").activeSelf);
+            GameHost.Wait(9);
+            Assert.Equal(MenuManager.Screens.Scores, Screen);
+            GameHost.Wait(6);
+            int coins = State.Coins;
+            int session = Stats.Coins + SessionStatsManager.Instance.GetRewardForDistance();
+            Assert.True(session > 0);
+            GameHost.Click("MenuManager/GameEnd/GameEnd/lower_part/btnCoinsx2");
+            GameHost.Wait(3);
+            Assert.Equal(coins + session, State.Coins);
+            Assert.False(Find<UnityEngine.UI.Button>("MenuManager/GameEnd/GameEnd/lower_part/btnCoinsx2").interactable);
+            Assert.Equal(State.Coins.ToString(), Text("MenuManager/CurrencyMenu/CoinsText"));
+        }
     }
 }
