@@ -560,5 +560,60 @@ namespace Tests
             Assert.False(Find<UnityEngine.UI.Button>("MenuManager/GameEnd/GameEnd/lower_part/btnCoinsx2").interactable);
             Assert.Equal(State.Coins.ToString(), Text("MenuManager/CurrencyMenu/CoinsText"));
         }
+    
+        /// <summary>From the main menu: a run, a death, the revive menu closed, the scores.</summary>
+        static void RunToScores()
+        {
+            GameHost.Tap(540, 960);
+            GameHost.Wait(7);
+            GameHost.Tap(540, 960);
+            GameHost.Wait(0.3f);
+            DieByMonsters();
+            GameHost.Click("MenuManager/ReviveMenu/Panel/buttons/btnClose");
+            GameHost.Wait(5);
+            Assert.Equal(MenuManager.Screens.Scores, Screen);
+        }
+
+        [Fact]
+        public void TheScoresButtonsReloadTheSceneAndLandWhereTheySay()
+        {
+            HoldHeroInTheAir();
+            DieByMonsters();
+            GameHost.Click("MenuManager/ReviveMenu/Panel/buttons/btnClose");
+            GameHost.Wait(5);
+            Assert.Equal(MenuManager.Screens.Scores, Screen);
+            var oldHero = Hero;
+            GameHost.Click("MenuManager/GameEnd/GameEnd/bottom_part/btnTryAgain");
+            GameHost.Wait(8);
+            Assert.True(oldHero == null);
+            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.True(Logged("start_flight_restart"));
+
+            GameHost.Tap(540, 960);
+            GameHost.Wait(0.3f);
+            DieByMonsters();
+            GameHost.Click("MenuManager/ReviveMenu/Panel/buttons/btnClose");
+            GameHost.Wait(5);
+            GameHost.Click("MenuManager", "RestartAndGoToUpgrades");
+            GameHost.Wait(4);
+            Assert.Equal(MenuManager.Screens.Upgrades, Screen);
+            GameHost.Key(KeyCode.Escape);
+            GameHost.Wait(2.5f);
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+
+            RunToScores();
+            GameHost.Click("MenuManager", "RestartAndGoToMissions");
+            GameHost.Wait(4);
+            Assert.Equal(MenuManager.Screens.Missions, Screen);
+            GameHost.Key(KeyCode.Escape);
+            GameHost.Wait(2.5f);
+
+            RunToScores();
+            GameHost.Key(KeyCode.Escape);
+            GameHost.Wait(4);
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(1, Engine.SceneObjects.Count(o => o.name == "MenuManager"));
+            AssertNoErrors();
+        }
     }
 }
