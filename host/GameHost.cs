@@ -73,14 +73,20 @@ namespace Host
             return GUILayout.LastPressHit;
         }
 
+        /// <summary>An object by its path from a root; a step "#N" is the N-th child (from 0), for lists of like-named cards.</summary>
         public static GameObject FindPath(string path)
         {
-            string[] parts = path.Split(new[] { '/' }, 2);
+            string[] parts = path.Split('/');
             foreach (var go in Engine.SceneObjects)
             {
                 if (go.transform.parent != null || go.name != parts[0]) continue;
-                if (parts.Length == 1) return go;
-                var t = go.transform.Find(parts[1]);
+                Transform t = go.transform;
+                for (int i = 1; i < parts.Length && t != null; i++)
+                {
+                    int index;
+                    if (parts[i].StartsWith("#") && int.TryParse(parts[i].Substring(1), out index)) t = index < t.childCount ? t.GetChild(index) : null;
+                    else t = t.Find(parts[i]);
+                }
                 if (t != null) return t.gameObject;
             }
             return null;
