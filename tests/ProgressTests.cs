@@ -129,5 +129,83 @@ namespace Tests
             Restart();
             Assert.Equal(first, SessionStatsManager.Instance.SessionStatsAccumulator.Blocks);
         }
+    
+        static bool Lit(string path) { return Find<UnityEngine.UI.Image>(path).enabled; }
+
+        [Fact]
+        public void UpgradesAreBoughtWithCoinsWithinTheHeroLevelAndTheNextRunUsesThem()
+        {
+            NewSaveAfterTutorial(state =>
+            {
+                state.Coins = 1200;
+                state.Experience = 100;
+            });
+            Click("MenuManager/MainMenu/Panel/btnUpgrades");
+            string panel = "MenuManager/UpgradesMenu/Panel/";
+            Assert.Equal("More lives in every flight.", Text(panel + "upgrDisclamerText"));
+            Assert.True(Lit(panel + "upgrIcons_group/1/upgrade_icon") && Lit(panel + "upgrIcons_group/2/unlockable") && Lit(panel + "upgrIcons_group/3/locked_upgrade"));
+            Assert.Equal("300", Text(panel + "btnUpgradeBuy/Text"));
+            Click(panel + "btnUpgradeBuy");
+            Assert.Equal(900, State.Coins);
+            Assert.Equal(2, UpgradeManager.GetCurrentUpgradeLevel(Upgrade.UpgradeType.Lives));
+            Assert.True(Lit(panel + "upgrIcons_group/2/upgrade_icon"));
+            Assert.True(GameHost.FindPath(panel + "btnLocked").activeSelf);
+            Assert.Equal("Hero level 4", Text(panel + "btnLocked/Text"));
+            Click(panel + "btnLocked");
+            Assert.Equal(900, State.Coins);
+            Assert.Equal(MenuManager.Screens.Upgrades, Screen);
+
+            State.Coins = 100;
+            Click(panel + "tabs_group_on/container4/magnet");
+            Assert.Equal("Pulls coins from further away.", Text(panel + "upgrDisclamerText"));
+            Assert.True(GameHost.FindPath(panel + "btnUpgradeBuyLocked").activeSelf);
+            Assert.Equal("200", Text(panel + "btnUpgradeBuyLocked/Text"));
+            Click(panel + "btnUpgradeBuyLocked");
+            Assert.Equal(MenuManager.Screens.Shop, Screen);
+            Back(1);
+            Assert.Equal(MenuManager.Screens.Upgrades, Screen);
+            State.Coins = 900;
+            Click(panel + "tabs_group_on/container4/magnet");
+            Click(panel + "btnUpgradeBuy");
+            Click(panel + "tabs_group_on/container3/cannon");
+            Click(panel + "btnUpgradeBuy");
+            Click(panel + "tabs_group_on/container2/rocketjump");
+            Click(panel + "btnUpgradeBuy");
+            Assert.Equal(900 - 200 - 300 - 300, State.Coins);
+
+            Restart();
+            Assert.Equal(new[] { 2, 2, 2, 1 }, new[] { Upgrade.UpgradeType.Lives, Upgrade.UpgradeType.Energy, Upgrade.UpgradeType.Rocket, Upgrade.UpgradeType.Magnet }
+                .Select(UpgradeManager.GetCurrentUpgradeLevel));
+            ToMainMenu();
+            GameHost.Tap(540, 960);
+            GameHost.Wait(7);
+            Assert.Equal(3, PlayerController.Instance.Life);
+            Assert.Equal(3, PlayerController.Instance.Energy);
+            Assert.Equal(5, PlayerController.Instance.CannonDelay);
+            Assert.Equal(2, UpgradeManager.Instance.GetUpgrade(Upgrade.UpgradeType.Magnet).GetCurrentValue());
+        }
+
+        [Fact]
+        public void ExperienceAndLevelShowAsTheLevelupTableSays()
+        {
+            NewSaveAfterTutorial(state => state.Experience = 175);
+            Assert.Equal("2", Text("MenuManager/CurrencyMenu/Experience/levelText"));
+            Assert.Equal(0.5f, Find<UnityEngine.UI.Image>("MenuManager/CurrencyMenu/Experience/bar").fillAmount, 3);
+            State.Experience = 250;
+            GameHost.Frames(1);
+            Assert.Equal("3", Text("MenuManager/CurrencyMenu/Experience/levelText"));
+            Assert.Equal(0, Find<UnityEngine.UI.Image>("MenuManager/CurrencyMenu/Experience/bar").fillAmount, 3);
+            State.Experience = 100000;
+            GameHost.Frames(1);
+            Assert.Equal("10", Text("MenuManager/CurrencyMenu/Experience/levelText"));
+            Assert.Equal(1, Find<UnityEngine.UI.Image>("MenuManager/CurrencyMenu/Experience/bar").fillAmount);
+
+            State.Experience = 0;
+            BotRun(30);
+            Assert.Equal("1", Text("MenuManager/GameEnd/GameEnd/middle_part/lvlText"));
+            GameHost.Wait(3);
+            Assert.Equal("50 / 100", Text("MenuManager/GameEnd/GameEnd/middle_part/progressBar/text"));
+            Assert.Equal(0.5f, Find<UnityEngine.UI.Image>("MenuManager/GameEnd/GameEnd/middle_part/progressBar/bar").fillAmount, 2);
+        }
     }
 }
