@@ -207,5 +207,84 @@ namespace Tests
             Assert.Equal("50 / 100", Text("MenuManager/GameEnd/GameEnd/middle_part/progressBar/text"));
             Assert.Equal(0.5f, Find<UnityEngine.UI.Image>("MenuManager/GameEnd/GameEnd/middle_part/progressBar/bar").fillAmount, 2);
         }
+    
+        static string BodyMaterial(int hero)
+        {
+            return Find<MeshRenderer>("protagonist/hero" + hero + "/root/body").sharedMaterial.name;
+        }
+
+        [Fact]
+        public void SkinsAreBrowsedBoughtWithCoinsAndWornAfterARestart()
+        {
+            NewSaveAfterTutorial(state => state.Coins = 600);
+            Click("MenuManager/MainMenu/Panel/btnSkin");
+            string panel = "MenuManager/CustomMenu/Panel/";
+            Assert.Equal(MenuManager.Screens.Skin, Screen);
+            Assert.Equal("Classic", Text(panel + "NamePanel/nameText"));
+            Assert.Equal("Unlocked", Text(panel + "Button/btnLock/Text"));
+            Assert.Equal("hero1_v1_body", BodyMaterial(1));
+
+            Click(panel + "Items/item1");
+            Assert.Equal("Crimson", Text(panel + "NamePanel/nameText"));
+            Assert.Equal("<sprite=1>500", Text(panel + "Button/btnBuy/Text"));
+            Assert.Equal("hero1_v2_body", BodyMaterial(1));
+            Click(panel + "Button/btnBuy");
+            Assert.Equal(100, State.Coins);
+            Assert.Equal(1, State.CurrentSkinVariation);
+            Assert.True(GameHost.FindPath(panel + "Button/btnLock").activeSelf);
+
+            Click(panel + "Items/item2");
+            Click(panel + "Button/btnBuy");
+            Assert.Equal(MenuManager.Screens.Shop, Screen);
+            Assert.Equal(100, State.Coins);
+            Back(1);
+            Assert.Equal(MenuManager.Screens.Skin, Screen);
+
+            Click(panel + "btnNextHero");
+            Assert.Equal("Robot", Text(panel + "NamePanel/nameText"));
+            Assert.True(GameHost.FindPath("protagonist/hero2").activeSelf);
+            Assert.False(GameHost.FindPath("protagonist/hero1").activeSelf);
+            Assert.Same(GameHost.FindPath("protagonist/hero2/root").transform, PlayerController.Instance.GetRoot());
+            Click(panel + "Items/item2");
+            Assert.Equal("Coming soon", Text(panel + "Button/btnLock/Text"));
+            Click(panel + "btnClose");
+            Assert.True(GameHost.FindPath("protagonist/hero1").activeSelf);
+            Assert.Equal("hero1_v2_body", BodyMaterial(1));
+
+            QuitAndRestart();
+            GameHost.Frames(2);
+            Assert.Equal(1, State.CurrentSkinVariation);
+            Assert.Equal("hero1_v2_body", BodyMaterial(1));
+            Assert.Same(GameHost.FindPath("protagonist/hero1/root").transform, PlayerController.Instance.GetRoot());
+        }
+
+        [Fact]
+        public void ShopPurchasesEndUnpaidAndThePaidMultiplierHidesItsCard()
+        {
+            NewSaveAfterTutorial(state => state.Coins = 10);
+            Click("MenuManager/MainMenu/Panel/btnShop");
+            string panel = "MenuManager/ShopMenu/Panel/";
+            Assert.Equal("<sprite=1>5000 and <sprite=0>12", Text(panel + "item3/packDisclaimer"));
+            Assert.Equal("Double coins forever!", Text(panel + "item1/packDisclaimer"));
+            foreach (var card in new[] { "item1", "item2", "item5", "itemBatteries" }) Click(panel + card + "/btnBuy");
+            Assert.Equal(4, Log.Count(l => l.Contains("ended unpaid")));
+            Assert.Equal(4, PlayerPrefs.GetInt("purchase_counter"));
+            Click(panel + "btnRestore");
+            Assert.True(Logged("restore ended: nothing to restore"));
+            Assert.Equal(10, State.Coins);
+            Assert.Equal(6, State.Battery);
+            Assert.False(State.IsCoinMultiplierEnabled);
+            Assert.True(GameHost.FindPath(panel + "item1/btnBuy").activeSelf);
+
+            InAppManager.Instance.MarkPaid("com.elnodor.dashmasters.pack1");
+            Assert.Equal(2010, State.Coins);
+            InAppManager.Instance.MarkPaid("com.elnodor.dashmasters.2x_coins");
+            Back(1);
+            Click("MenuManager/MainMenu/Panel/btnShop");
+            Assert.False(GameHost.FindPath(panel + "item1/btnBuy").activeSelf);
+            Assert.True(GameHost.FindPath(panel + "item1/soldOut").activeSelf);
+            PlayerController.Instance.AddCoins(3, true);
+            Assert.Equal(2016, State.Coins);
+        }
     }
 }
