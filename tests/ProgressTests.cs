@@ -286,5 +286,118 @@ namespace Tests
             PlayerController.Instance.AddCoins(3, true);
             Assert.Equal(2016, State.Coins);
         }
+    
+        [Fact]
+        public void TheRouletteSpinsAfterAVideoPaysItsSlotAndWaitsOutItsCooldown()
+        {
+            NewSaveAfterTutorial();
+            GameHost.Wait(1.5f);
+            Assert.True(GameHost.FindPath("MenuManager/MainMenu/Panel/btnRoulette/explSign").activeSelf);
+            Click("MenuManager/MainMenu/Panel/btnRoulette");
+            string panel = "MenuManager/RouletteMenu/Panel/";
+            Assert.Equal(MenuManager.Screens.Roulette, Screen);
+            Assert.Equal("Watch a video to spin the wheel!", Text(panel + "mainText"));
+            Assert.Equal("50", Text(panel + "rouletteGroup/roulette/slot0/coinsText"));
+            Assert.Equal("3", Text(panel + "rouletteGroup/roulette/slot5/batteryText"));
+            int coins = State.Coins, batteries = State.Battery;
+
+            Click(panel + "btnVideo", 13);
+            Assert.True(Roulette.Roulette.IsAvailable() == false);
+            var table = DesignDataSingleton.GetInstance().DDPool.GetData<DesignData.Roulette>();
+            var prizes = Enumerable.Range(0, table.GetLineCount()).Select(table.Get).ToList();
+            Assert.Contains(prizes, p => p.CoinPrize == State.Coins - coins && p.BatteryPrize == State.Battery - batteries);
+            Assert.Contains(Math.Max(State.Coins - coins, State.Battery - batteries).ToString(), Text(panel + "mainText"));
+            Assert.Contains("!", Text(panel + "mainText"));
+            Assert.True(Math.Abs(DateTime.Now.Ticks - State.LastRoulettePlayTime) < TimeSpan.FromMinutes(1).Ticks);
+
+            Click(panel + "btnVideo", 2);
+            Assert.Equal(1, Log.Count(l => l.Contains("rewarded video shown")));
+            Click(panel + "btnClose");
+            Assert.True(Logged("[notifications] permission requested"));
+            GameHost.Wait(1.5f);
+            Assert.False(GameHost.FindPath("MenuManager/MainMenu/Panel/btnRoulette/explSign").activeSelf);
+            Click("MenuManager/MainMenu/Panel/btnRoulette");
+            Assert.Matches("^Next spin in 1[45]:[0-9][0-9]$", Text(panel + "mainText"));
+
+            QuitAndRestart();
+            Assert.False(Roulette.Roulette.IsAvailable());
+            State.LastRoulettePlayTime = DateTime.Now.AddMinutes(-16).Ticks;
+            StoreDataSingleton.GetInstance().StoreDataPool.Dump();
+            Restart();
+            Assert.True(Roulette.Roulette.IsAvailable());
+        }
+
+        [Fact]
+        public void TheDailyGiftPaysDoublesForAVideoAndWaitsADayAgain()
+        {
+            NewSave();
+            PlayerPrefs.SetInt("Rated", 1);
+            PlayerPrefs.SetString("RatedVersion", Application.version);
+            GameHost.Wait(3);
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+            State.LastDailyBonusPlayTime = DateTime.Now.AddHours(-23).Ticks;
+            StoreDataSingleton.GetInstance().StoreDataPool.Dump();
+            Restart();
+            GameHost.Wait(3);
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+
+            State.LastDailyBonusPlayTime = DateTime.Now.AddHours(-25).Ticks;
+            StoreDataSingleton.GetInstance().StoreDataPool.Dump();
+            Restart();
+            int coins = State.Coins, batteries = State.Battery;
+            GameHost.Wait(3);
+            Assert.Equal(MenuManager.Screens.Gift, Screen);
+            int gotCoins = State.Coins - coins, gotBatteries = State.Battery - batteries;
+            Assert.True(gotCoins + gotBatteries > 0);
+            string description = Text("MenuManager/GiftPopup/Panel/description");
+            Assert.Equal(string.Format("You got {0}{1}!", gotCoins > gotBatteries ? "<sprite=1>" : "<sprite=0>", Math.Max(gotCoins, gotBatteries)), description);
+
+            Click("MenuManager/GiftPopup/Panel/btnVideo", 2);
+            Assert.Equal(coins + 2 * gotCoins, State.Coins);
+            Assert.Equal(batteries + 2 * gotBatteries, State.Battery);
+            Assert.StartsWith("Doubled!", Text("MenuManager/GiftPopup/Panel/description"));
+            Assert.False(Find<UnityEngine.UI.Button>("MenuManager/GiftPopup/Panel/btnVideo").interactable);
+            Click("MenuManager/GiftPopup/Panel/btnVideo", 2);
+            Assert.Equal(coins + 2 * gotCoins, State.Coins);
+            Click("MenuManager/GiftPopup/Panel/btnContinue", 3);
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.False(GiftMenu.IsAvailable());
+            QuitAndRestart();
+            GameHost.Wait(3);
+            Assert.Equal(MenuManager.Screens.Main, Screen);
+        }
+
+        [Fact]
+        public void ProgressSurvivesAQuitAndTheCloudHoldsTheSameSave()
+        {
+            NewSaveAfterTutorial(state =>
+            {
+                state.Coins = 777;
+                state.Battery = 9;
+                state.Skins.Add(new StoreData.Skin { Hero = 1, Variation = 0 });
+                state.CurrentSkin = 1;
+                state.UpgradeLevel.Find(u => u.UpgradeName == Upgrade.UpgradeType.Magnet).UpgradeLevel = 3;
+            });
+            SoundManager.SetMusicMuted(true);
+            I2.Loc.LocalizationManager.CurrentLanguage = "German";
+            GameHost.Quit();
+            string save = System.IO.File.ReadAllText(PlayerPrefs.FilePath);
+            Assert.Equal(save, System.IO.File.ReadAllText(iCloud.CloudFile));
+
+            Restart();
+            ToMainMenu();
+            Assert.Equal("777", Text("MenuManager/CurrencyMenu/CoinsText"));
+            Assert.Equal("9", Text("MenuManager/CurrencyMenu/BatteryText"));
+            Assert.Equal(3, UpgradeManager.GetCurrentUpgradeLevel(Upgrade.UpgradeType.Magnet));
+            Assert.Equal(GameFramework.Mission.State.Rewarded, MissionManager.Instance.GetMission("MissionCompleteTutorial").CurrentState);
+            Assert.True(GameHost.FindPath("protagonist/hero2").activeSelf);
+            Assert.True(SoundManager.GetMusicMuted());
+            Assert.Equal("German", I2.Loc.LocalizationManager.CurrentLanguage);
+
+            System.IO.File.Delete(PlayerPrefs.FilePath);
+            iCloud.Instance.Load();
+            Restart();
+            Assert.Equal(777, State.Coins);
+        }
     }
 }
