@@ -11,31 +11,6 @@ namespace Tests
     /// <summary>The menu jobs, from the start, through the host's scene.</summary>
     public class MenuTests
     {
-        static void Click(string path, float wait = 1f)
-        {
-            GameHost.Click(path);
-            GameHost.Wait(wait);
-        }
-
-        static void Back(float wait = 1f)
-        {
-            GameHost.Key(KeyCode.Escape);
-            GameHost.Wait(wait);
-        }
-
-        static MenuManager.Screens Screen { get { return MenuManager.Instance.GetCurrentScreen(); } }
-
-        /// <summary>A save past the tutorial, where the rate prompt was answered on this version.</summary>
-        static void NewSaveAfterTutorial()
-        {
-            NewSave();
-            TutorialDone();
-            PlayerPrefs.SetInt("Rated", 1);
-            PlayerPrefs.SetString("RatedVersion", Application.version);
-            Restart();
-            ToMainMenu();
-        }
-
         [Fact]
         public void MainMenuButtonsOpenTheirScreens()
         {
@@ -45,16 +20,16 @@ namespace Tests
             {
                 string[] p = pair.Split(':');
                 Click("MenuManager/MainMenu/Panel/" + p[0]);
-                Assert.Equal(Enum.Parse<MenuManager.Screens>(p[1]), Screen);
+                Assert.Equal(Enum.Parse<MenuManager.Screens>(p[1]), CurrentScreen);
                 Back(2.5f);
-                Assert.Equal(MenuManager.Screens.Main, Screen);
+                Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             }
 
             Click("MenuManager/MainMenu/Panel/btnGameCenter");
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             Assert.True(GameCenterManager.IsLoggedIn());
             Click("MenuManager/MainMenu/Panel/btnGameCenter");
-            Assert.Equal(MenuManager.Screens.PGS, Screen);
+            Assert.Equal(MenuManager.Screens.PGS, CurrentScreen);
             Click("MenuManager/PGSPopup/Panel/btnAchievements");
             Click("MenuManager/PGSPopup/Panel/btnLeaderboards");
             Assert.True(Logged("Social platform show achievements UI") && Logged("Social: leaderboards shown"));
@@ -93,10 +68,10 @@ namespace Tests
             StoreDataSingleton.GetInstance().StoreDataPool.Dump();
             Restart();
             GameHost.Wait(3);
-            Assert.Equal(MenuManager.Screens.Gift, Screen);
+            Assert.Equal(MenuManager.Screens.Gift, CurrentScreen);
             Assert.True(State.Coins > 1000 || State.Battery > 6);
             Click("MenuManager/GiftPopup/Panel/btnContinue", 2);
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             Assert.True(GameHost.FindPath("MenuManager/MainMenu/Panel/btnUpgrades/newSign").activeSelf);
             Assert.True(GameHost.FindPath("MenuManager/MainMenu/Panel/btnMissions/newSign").activeSelf);
             Assert.False(GameHost.FindPath("MenuManager/MainMenu/Panel/btnSkin/newSign").activeSelf);
@@ -172,7 +147,7 @@ namespace Tests
             NewSaveAfterTutorial();
             Click("MenuManager/MainMenu/Panel/btnSettings");
             Click("MenuManager/SettingsMenu/Panel/btnLanguage");
-            Assert.Equal(MenuManager.Screens.Language, Screen);
+            Assert.Equal(MenuManager.Screens.Language, CurrentScreen);
             string grid = "MenuManager/LanguageMenu/Panel/language_scroll/Viewport/languageItems_grid/card_languageItem_";
             Assert.True(Find<Animator>(grid + "uk").GetBool("isSelected"));
 
@@ -194,7 +169,7 @@ namespace Tests
             boosterHint.SetActive(false);
 
             Back(2.5f);
-            Assert.Equal(MenuManager.Screens.Settings, Screen);
+            Assert.Equal(MenuManager.Screens.Settings, CurrentScreen);
             Click("MenuManager/SettingsMenu/Panel/btnLanguage");
             Assert.True(Find<Animator>(grid + "ru").GetBool("isSelected"));
             Assert.False(Find<Animator>(grid + "ch").GetBool("isSelected"));
@@ -214,19 +189,19 @@ namespace Tests
             Click("MenuManager/MainMenu/Panel/btnSettings");
             Find<UnityEngine.UI.ScrollRect>("MenuManager/HelpMenu/Panel/scrollText").verticalNormalizedPosition = 0.3f;
             Click("MenuManager/SettingsMenu/Panel/btnHelp");
-            Assert.Equal(MenuManager.Screens.Help, Screen);
+            Assert.Equal(MenuManager.Screens.Help, CurrentScreen);
             Assert.Equal(1f, Find<UnityEngine.UI.ScrollRect>("MenuManager/HelpMenu/Panel/scrollText").verticalNormalizedPosition);
             Back();
-            Assert.Equal(MenuManager.Screens.Settings, Screen);
+            Assert.Equal(MenuManager.Screens.Settings, CurrentScreen);
 
             Click("MenuManager/SettingsMenu/Panel/btnCredits");
-            Assert.Equal(MenuManager.Screens.Credits, Screen);
+            Assert.Equal(MenuManager.Screens.Credits, CurrentScreen);
             Assert.StartsWith("Version " + Application.version, Text("MenuManager/CreditsMenu/Panel/scrollText/ViewPort/creditsText"));
             Assert.True(Logged("menu_settings_about_open"));
             Back();
-            Assert.Equal(MenuManager.Screens.Settings, Screen);
+            Assert.Equal(MenuManager.Screens.Settings, CurrentScreen);
             Back();
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
         }
     
         [Fact]
@@ -240,13 +215,13 @@ namespace Tests
             {
                 Click("MenuManager/MainMenu/Panel/btnMissions");
                 Back(2.5f);
-                Assert.Equal(MenuManager.Screens.Main, Screen);
+                Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             }
             Click("MenuManager/MainMenu/Panel/btnMissions");
             Back(2.5f);
-            Assert.Equal(MenuManager.Screens.Rate, Screen);
+            Assert.Equal(MenuManager.Screens.Rate, CurrentScreen);
             Back(2.5f);
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             Assert.True(Logged("rate_game_REFUSE"));
 
             RateMenu.ResetRateParameters();
@@ -255,15 +230,15 @@ namespace Tests
                 Click("MenuManager/MainMenu/Panel/btnSettings");
                 Back(2.5f);
             }
-            Assert.Equal(MenuManager.Screens.Rate, Screen);
+            Assert.Equal(MenuManager.Screens.Rate, CurrentScreen);
             Click("MenuManager/RatePopup/Panel/btnRate", 2.5f);
             Assert.True(Logged("OpenURL: market://details?id=" + Application.bundleIdentifier));
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             for (int i = 0; i < 12; i++)
             {
                 Click("MenuManager/MainMenu/Panel/btnSettings");
                 Back(2.5f);
-                Assert.Equal(MenuManager.Screens.Main, Screen);
+                Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             }
         }
 
@@ -273,17 +248,17 @@ namespace Tests
             NewSaveAfterTutorial();
             Click("MenuManager/MainMenu/Panel/btnUpgrades");
             Click("MenuManager/UpgradesMenu/Panel/btnLocked");
-            Assert.Equal(MenuManager.Screens.Upgrades, Screen);
+            Assert.Equal(MenuManager.Screens.Upgrades, CurrentScreen);
             Click("MenuManager/CurrencyMenu/btnShop");
-            Assert.Equal(MenuManager.Screens.Shop, Screen);
+            Assert.Equal(MenuManager.Screens.Shop, CurrentScreen);
             Back();
-            Assert.Equal(MenuManager.Screens.Upgrades, Screen);
+            Assert.Equal(MenuManager.Screens.Upgrades, CurrentScreen);
             Back(2.5f);
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             Click("MenuManager/MainMenu/Panel/btnSettings");
             Click("MenuManager/SettingsMenu/Panel/btnLanguage");
             Back();
-            Assert.Equal(MenuManager.Screens.Settings, Screen);
+            Assert.Equal(MenuManager.Screens.Settings, CurrentScreen);
             Back(2.5f);
 
             Click("MenuManager/MainMenu/Panel/btnMoreGames", 0.2f);
@@ -329,7 +304,7 @@ namespace Tests
             GameHost.Wait(1.2f);
             Assert.StartsWith("FPS = 60", Text("Debug/FPSMeter"));
             GameHost.Gui("Show gift");
-            Assert.Equal(MenuManager.Screens.Gift, Screen);
+            Assert.Equal(MenuManager.Screens.Gift, CurrentScreen);
             GameHost.Gui("Cheats");
             Assert.Equal(new[] { "[Cheats]", "!cheated game" }, GUILayout.LastFrame);
 
@@ -355,7 +330,7 @@ namespace Tests
 
             GameHost.Tap(540, 960);
             GameHost.Wait(8);
-            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.Equal(MenuManager.Screens.Boosters, CurrentScreen);
             GameHost.Gui("Cheats");
             GameHost.Gui("Bot");
             GameHost.Wait(2);
@@ -364,7 +339,7 @@ namespace Tests
             GameHost.Wait(20);
             Assert.True(PlayerController.Instance.IsGodMode);
             Assert.True(PlayerController.Instance.IsFlyStarted());
-            Assert.Equal(MenuManager.Screens.Game, Screen);
+            Assert.Equal(MenuManager.Screens.Game, CurrentScreen);
             Assert.True(SessionStatsManager.Instance.SessionStats.Blocks > 15);
         }
 

@@ -13,32 +13,6 @@ namespace Tests
     {
         const string Cards = "MenuManager/MissionMenu/Panel/cards_scroll/Viewport/cards_grid/";
 
-        static MenuManager.Screens Screen { get { return MenuManager.Instance.GetCurrentScreen(); } }
-
-        static void Click(string path, float wait = 1f)
-        {
-            GameHost.Click(path);
-            GameHost.Wait(wait);
-        }
-
-        static void Back(float wait = 2.5f)
-        {
-            GameHost.Key(KeyCode.Escape);
-            GameHost.Wait(wait);
-        }
-
-        static void NewSaveAfterTutorial(Action<StoreData.GameState> setUp = null)
-        {
-            NewSave();
-            TutorialDone();
-            PlayerPrefs.SetInt("Rated", 1);
-            PlayerPrefs.SetString("RatedVersion", Application.version);
-            setUp?.Invoke(State);
-            StoreDataSingleton.GetInstance().StoreDataPool.Dump();
-            Restart();
-            ToMainMenu();
-        }
-
         /// <summary>A run flown by the cheat panel's bot for some seconds, then a death and the scores.</summary>
         static void BotRun(float seconds)
         {
@@ -51,14 +25,14 @@ namespace Tests
             GameHost.Wait(seconds);
             Find<CheatsManager>("Debug").IsBotEnabled = false;
             PlayerController.Instance.IsGodMode = false;
-            for (int i = 0; i < 20 && Screen != MenuManager.Screens.Revive; i++)
+            for (int i = 0; i < 20 && CurrentScreen != MenuManager.Screens.Revive; i++)
             {
                 PlayerController.Instance.transform.position = new Vector3(10.5f, Laser.Instance.transform.position.y + 1, 0);
                 GameHost.Wait(0.5f);
             }
             GameHost.Click("MenuManager/ReviveMenu/Panel/buttons/btnClose");
             GameHost.Wait(5);
-            Assert.Equal(MenuManager.Screens.Scores, Screen);
+            Assert.Equal(MenuManager.Screens.Scores, CurrentScreen);
         }
 
         [Fact]
@@ -73,7 +47,7 @@ namespace Tests
             Assert.True(GameHost.FindPath(Cards + "#2/container_lock").activeSelf);
             Click(Cards + "#2");
             Assert.Equal("Complete the previous missions to unlock this one.", Text("MenuManager/MissionMenu/Panel/missionDisclamerText"));
-            Back();
+            Back(2.5f);
 
             BotRun(30);
             Assert.True(Logged("mission_2_completed"));
@@ -83,7 +57,7 @@ namespace Tests
             GameHost.Wait(8);
             int coins = State.Coins, batteries = State.Battery;
             Click("MenuManager/GameEnd/GameEnd/bottom_part/btnBack2Missions", 4);
-            Assert.Equal(MenuManager.Screens.Missions, Screen);
+            Assert.Equal(MenuManager.Screens.Missions, CurrentScreen);
             Assert.True(GameHost.FindPath(Cards + "#1/btn_claim").activeSelf);
             Click(Cards + "#1");
             Assert.Equal(coins + fly.Info.CoinsReward, State.Coins);
@@ -99,7 +73,7 @@ namespace Tests
             Click(Cards + "#2");
             Assert.Equal("Collect 30 coins in one flight", Text("MenuManager/MissionMenu/Panel/missionDisclamerText"));
             Click(Cards + "#2", 7);
-            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.Equal(MenuManager.Screens.Boosters, CurrentScreen);
             AssertNoErrors();
         }
 
@@ -153,7 +127,7 @@ namespace Tests
             Assert.Equal("Hero level 4", Text(panel + "btnLocked/Text"));
             Click(panel + "btnLocked");
             Assert.Equal(900, State.Coins);
-            Assert.Equal(MenuManager.Screens.Upgrades, Screen);
+            Assert.Equal(MenuManager.Screens.Upgrades, CurrentScreen);
 
             State.Coins = 100;
             Click(panel + "tabs_group_on/container4/magnet");
@@ -161,9 +135,9 @@ namespace Tests
             Assert.True(GameHost.FindPath(panel + "btnUpgradeBuyLocked").activeSelf);
             Assert.Equal("200", Text(panel + "btnUpgradeBuyLocked/Text"));
             Click(panel + "btnUpgradeBuyLocked");
-            Assert.Equal(MenuManager.Screens.Shop, Screen);
+            Assert.Equal(MenuManager.Screens.Shop, CurrentScreen);
             Back(1);
-            Assert.Equal(MenuManager.Screens.Upgrades, Screen);
+            Assert.Equal(MenuManager.Screens.Upgrades, CurrentScreen);
             State.Coins = 900;
             Click(panel + "tabs_group_on/container4/magnet");
             Click(panel + "btnUpgradeBuy");
@@ -219,7 +193,7 @@ namespace Tests
             NewSaveAfterTutorial(state => state.Coins = 600);
             Click("MenuManager/MainMenu/Panel/btnSkin");
             string panel = "MenuManager/CustomMenu/Panel/";
-            Assert.Equal(MenuManager.Screens.Skin, Screen);
+            Assert.Equal(MenuManager.Screens.Skin, CurrentScreen);
             Assert.Equal("Classic", Text(panel + "NamePanel/nameText"));
             Assert.Equal("Unlocked", Text(panel + "Button/btnLock/Text"));
             Assert.Equal("hero1_v1_body", BodyMaterial(1));
@@ -235,10 +209,10 @@ namespace Tests
 
             Click(panel + "Items/item2");
             Click(panel + "Button/btnBuy");
-            Assert.Equal(MenuManager.Screens.Shop, Screen);
+            Assert.Equal(MenuManager.Screens.Shop, CurrentScreen);
             Assert.Equal(100, State.Coins);
             Back(1);
-            Assert.Equal(MenuManager.Screens.Skin, Screen);
+            Assert.Equal(MenuManager.Screens.Skin, CurrentScreen);
 
             Click(panel + "btnNextHero");
             Assert.Equal("Robot", Text(panel + "NamePanel/nameText"));
@@ -295,7 +269,7 @@ namespace Tests
             Assert.True(GameHost.FindPath("MenuManager/MainMenu/Panel/btnRoulette/explSign").activeSelf);
             Click("MenuManager/MainMenu/Panel/btnRoulette");
             string panel = "MenuManager/RouletteMenu/Panel/";
-            Assert.Equal(MenuManager.Screens.Roulette, Screen);
+            Assert.Equal(MenuManager.Screens.Roulette, CurrentScreen);
             Assert.Equal("Watch a video to spin the wheel!", Text(panel + "mainText"));
             Assert.Equal("50", Text(panel + "rouletteGroup/roulette/slot0/coinsText"));
             Assert.Equal("3", Text(panel + "rouletteGroup/roulette/slot5/batteryText"));
@@ -334,19 +308,19 @@ namespace Tests
             PlayerPrefs.SetInt("Rated", 1);
             PlayerPrefs.SetString("RatedVersion", Application.version);
             GameHost.Wait(3);
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             State.LastDailyBonusPlayTime = DateTime.Now.AddHours(-23).Ticks;
             StoreDataSingleton.GetInstance().StoreDataPool.Dump();
             Restart();
             GameHost.Wait(3);
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
 
             State.LastDailyBonusPlayTime = DateTime.Now.AddHours(-25).Ticks;
             StoreDataSingleton.GetInstance().StoreDataPool.Dump();
             Restart();
             int coins = State.Coins, batteries = State.Battery;
             GameHost.Wait(3);
-            Assert.Equal(MenuManager.Screens.Gift, Screen);
+            Assert.Equal(MenuManager.Screens.Gift, CurrentScreen);
             int gotCoins = State.Coins - coins, gotBatteries = State.Battery - batteries;
             Assert.True(gotCoins + gotBatteries > 0);
             string description = Text("MenuManager/GiftPopup/Panel/description");
@@ -360,11 +334,11 @@ namespace Tests
             Click("MenuManager/GiftPopup/Panel/btnVideo", 2);
             Assert.Equal(coins + 2 * gotCoins, State.Coins);
             Click("MenuManager/GiftPopup/Panel/btnContinue", 3);
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             Assert.False(GiftMenu.IsAvailable());
             QuitAndRestart();
             GameHost.Wait(3);
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
         }
 
         [Fact]

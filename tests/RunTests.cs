@@ -12,30 +12,17 @@ namespace Tests
     /// <summary>A run from the tap on the play area to the scores, through the host's scene.</summary>
     public class RunTests
     {
-        static MenuManager.Screens Screen { get { return MenuManager.Instance.GetCurrentScreen(); } }
-
         static PlayerController Hero { get { return PlayerController.Instance; } }
 
         static StoreData.SessionStats Stats { get { return SessionStatsManager.Instance.SessionStats; } }
 
-        static void Click(string path, float wait = 1f)
-        {
-            GameHost.Click(path);
-            GameHost.Wait(wait);
-        }
-
         /// <summary>A save past the tutorial; the tap on the play area, up to the boosters screen.</summary>
-        static void ToBoosters(bool dismissAssistant = true)
+        static void ToBoosters(bool dismissAssistant = true, System.Action<StoreData.GameState> setUp = null)
         {
-            NewSave();
-            TutorialDone();
-            PlayerPrefs.SetInt("Rated", 1);
-            PlayerPrefs.SetString("RatedVersion", Application.version);
-            Restart();
-            ToMainMenu();
+            NewSaveAfterTutorial(setUp);
             GameHost.Tap(540, 960);
             GameHost.Wait(7);
-            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.Equal(MenuManager.Screens.Boosters, CurrentScreen);
             if (dismissAssistant)
             {
                 GameHost.Tap(540, 960);
@@ -61,9 +48,9 @@ namespace Tests
         /// <summary>Plays the tutorial as a player would: taps, a swipe for the dash step, taps on the bubbles.</summary>
         static void PlayTutorial()
         {
-            for (int i = 0; i < 400 && Screen != MenuManager.Screens.Scores; i++)
+            for (int i = 0; i < 400 && CurrentScreen != MenuManager.Screens.Scores; i++)
             {
-                if (Screen == MenuManager.Screens.ReviveTutorial) Click("MenuManager/ReviveMenuTutorial/Panel/btnRevive", 2);
+                if (CurrentScreen == MenuManager.Screens.ReviveTutorial) Click("MenuManager/ReviveMenuTutorial/Panel/btnRevive", 2);
                 if (i % 6 == 5) GameHost.Swipe(540, 500, 540, 900);
                 else GameHost.Tap(540, 960);
                 GameHost.Wait(0.4f);
@@ -77,18 +64,18 @@ namespace Tests
             ToMainMenu();
             GameHost.Tap(100, 960);
             GameHost.Wait(1);
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             GameHost.Tap(540, 960);
             GameHost.Wait(7);
             Assert.True(Tutorial.Instance.IsTutorialNow());
-            Assert.Equal(MenuManager.Screens.Game, Screen);
+            Assert.Equal(MenuManager.Screens.Game, CurrentScreen);
             Assert.Equal("Tap to start the flight", Text("MenuManager/TextTutorial/Text"));
             Assert.True(Coin.AllCoins.Count >= 8);
             Assert.NotNull(FindAny<TutorialAvoidablePack>());
 
             Hero.IsGodMode = true;
             PlayTutorial();
-            Assert.Equal(MenuManager.Screens.Scores, Screen);
+            Assert.Equal(MenuManager.Screens.Scores, CurrentScreen);
             Assert.True(Tutorial.Instance.IsTutorialCompleted());
             Assert.True(Logged("tutorial_new_step_Dash_started") && Logged("tutorial_new_step_4_completed"));
             Assert.Equal(GameFramework.Mission.State.CompleteAndHasReward, MissionManager.Instance.GetMission("MissionCompleteTutorial").CurrentState);
@@ -96,7 +83,7 @@ namespace Tests
 
             GameHost.Wait(3);
             Click("MenuManager/GameEnd/GameEnd/bottom_part/btnBack2Missions", 3);
-            Assert.Equal(MenuManager.Screens.Missions, Screen);
+            Assert.Equal(MenuManager.Screens.Missions, CurrentScreen);
             GameHost.Key(KeyCode.Escape);
             GameHost.Wait(2.5f);
             GameHost.Tap(540, 960);
@@ -104,7 +91,7 @@ namespace Tests
             Assert.Equal("default", Find<Animation>("showoffPlatform").playingClip);
             GameHost.Wait(6.5f);
             Assert.True(Laser.IsActive);
-            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.Equal(MenuManager.Screens.Boosters, CurrentScreen);
             Assert.True(IsOpen("BoostMenu"));
             AssertNoErrors();
         }
@@ -123,7 +110,7 @@ namespace Tests
             GameHost.Frames(2);
             Assert.True(body.velocity.x > 0);
             GameHost.Wait(0.5f);
-            Assert.Equal(MenuManager.Screens.Game, Screen);
+            Assert.Equal(MenuManager.Screens.Game, CurrentScreen);
 
             int energy = Hero.Energy;
             GameHost.Swipe(540, 300, 540, 700);
@@ -319,18 +306,7 @@ namespace Tests
         [Fact]
         public void TheBestHeightMarkerAndTheLaserWarningShowAndTheLaserKills()
         {
-            NewSave();
-            State.BestDistance = 40;
-            StoreDataSingleton.GetInstance().StoreDataPool.Dump();
-            TutorialDone();
-            PlayerPrefs.SetInt("Rated", 1);
-            PlayerPrefs.SetString("RatedVersion", Application.version);
-            Restart();
-            ToMainMenu();
-            GameHost.Tap(540, 960);
-            GameHost.Wait(7.5f);
-            GameHost.Tap(540, 960);
-            GameHost.Wait(0.5f);
+            ToBoosters(true, state => state.BestDistance = 40);
             GameHost.Tap(540, 960);
             GameHost.Wait(0.3f);
             var marker = PoolManager.Pools["Utils"].Single();
@@ -347,8 +323,8 @@ namespace Tests
             GameHost.Wait(1.5f);
             Assert.False(Laser.Instance.IsWaiting);
             Assert.True(blaze.color.a > 0.3f);
-            for (int i = 0; i < 40 && Screen != MenuManager.Screens.Revive; i++) GameHost.Wait(0.25f);
-            Assert.Equal(MenuManager.Screens.Revive, Screen);
+            for (int i = 0; i < 40 && CurrentScreen != MenuManager.Screens.Revive; i++) GameHost.Wait(0.25f);
+            Assert.Equal(MenuManager.Screens.Revive, CurrentScreen);
             Assert.True(Hero.IsPlayerDead);
             Assert.True(Logged("[sound] lazer"));
             Assert.Equal(0, blaze.color.a);
@@ -371,28 +347,28 @@ namespace Tests
 
             string menu = "MenuManager/BoostMenu/Panel/", popup = "MenuManager/BoostPopup/Panel/";
             Click(menu + "longShield");
-            Assert.Equal(MenuManager.Screens.BoosterPopup, Screen);
+            Assert.Equal(MenuManager.Screens.BoosterPopup, CurrentScreen);
             Assert.Equal("Strong Shield", Text(popup + "windowHeaderText"));
             Assert.Equal("Free", Text(popup + "buttons/btnUpgradeBuy/upgradeCost"));
             Assert.False(GameHost.FindPath(popup + "buttons/btnVideo").activeSelf);
             Click(popup + "buttons/btnUpgradeBuy");
-            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.Equal(MenuManager.Screens.Boosters, CurrentScreen);
             Assert.False(Find<UnityEngine.UI.Button>(menu + "longShield").interactable);
             Assert.Equal(0, State.FreeBosterRapidReloadCount + State.FreeBosterDeadlyDashCount + State.FreeBosterRegenerationCount);
 
             Click(menu + "rocketReload");
             Assert.Equal("100", Text(popup + "buttons/btnUpgradeBuy/upgradeCost"));
             Click(popup + "buttons/btnUpgradeBuy");
-            Assert.Equal(MenuManager.Screens.Shop, Screen);
+            Assert.Equal(MenuManager.Screens.Shop, CurrentScreen);
             GameHost.Key(KeyCode.Escape);
             GameHost.Wait(1);
-            Assert.Equal(MenuManager.Screens.BoosterPopup, Screen);
+            Assert.Equal(MenuManager.Screens.BoosterPopup, CurrentScreen);
             float delay = Hero.CannonDelay;
             Click(popup + "buttons/btnVideo", 0.2f);
             Click(popup + "btnClose", 0.5f);
-            Assert.Equal(MenuManager.Screens.BoosterPopup, Screen);
+            Assert.Equal(MenuManager.Screens.BoosterPopup, CurrentScreen);
             GameHost.Wait(1.5f);
-            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.Equal(MenuManager.Screens.Boosters, CurrentScreen);
             Assert.Equal(delay / 2, Hero.CannonDelay);
 
             State.Coins = 300;
@@ -408,7 +384,7 @@ namespace Tests
 
             GameHost.Tap(540, 960);
             GameHost.Wait(1);
-            Assert.Equal(MenuManager.Screens.Game, Screen);
+            Assert.Equal(MenuManager.Screens.Game, CurrentScreen);
             GameHost.Swipe(540, 300, 540, 800);
             Assert.True(Hero.GetComponent<Rigidbody2D>().velocity.y > 25);
             Hero.GetComponent<Rigidbody2D>().gravityScale = 0;
@@ -430,12 +406,12 @@ namespace Tests
             ToBoosters();
             GameHost.Click("MenuManager/GameMenu/btnPause");
             GameHost.Wait(1);
-            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.Equal(MenuManager.Screens.Boosters, CurrentScreen);
             GameHost.Tap(540, 960);
             GameHost.Wait(0.5f);
             GameHost.Tap(1000, 1840);
             GameHost.Wait(1);
-            Assert.Equal(MenuManager.Screens.Pause, Screen);
+            Assert.Equal(MenuManager.Screens.Pause, CurrentScreen);
             Assert.True(CoreSettings.GamePause);
             var body = Hero.GetComponent<Rigidbody2D>();
             Assert.Equal(Vector2.zero, body.velocity);
@@ -449,26 +425,26 @@ namespace Tests
             Assert.Equal(y, Hero.transform.position.y);
             GameHost.Click("MenuManager/GamePauseMenu/Panel/btnResume");
             GameHost.Wait(1);
-            Assert.Equal(MenuManager.Screens.Game, Screen);
+            Assert.Equal(MenuManager.Screens.Game, CurrentScreen);
             Assert.False(CoreSettings.GamePause);
             Assert.Equal(1, body.gravityScale);
 
             GameHost.Run("pause", System.IO.TextWriter.Null);
             GameHost.Wait(1);
-            Assert.Equal(MenuManager.Screens.Pause, Screen);
+            Assert.Equal(MenuManager.Screens.Pause, CurrentScreen);
             Assert.True(System.IO.File.Exists(iCloud.CloudFile));
             GameHost.Run("resume", System.IO.TextWriter.Null);
             GameHost.Wait(1);
-            Assert.Equal(MenuManager.Screens.Pause, Screen);
+            Assert.Equal(MenuManager.Screens.Pause, CurrentScreen);
             GameHost.Key(KeyCode.Escape);
             GameHost.Wait(1);
-            Assert.Equal(MenuManager.Screens.Game, Screen);
+            Assert.Equal(MenuManager.Screens.Game, CurrentScreen);
         }
     
         /// <summary>Monsters meet the hero, held in the air, until the revive menu opens.</summary>
         static void DieByMonsters()
         {
-            for (int i = 0; i < 10 && Screen != MenuManager.Screens.Revive; i++)
+            for (int i = 0; i < 10 && CurrentScreen != MenuManager.Screens.Revive; i++)
             {
                 var body = Hero.GetComponent<Rigidbody2D>();
                 body.gravityScale = 0;
@@ -478,7 +454,7 @@ namespace Tests
                 Spawn("Spiky", Vector3.zero);
                 GameHost.Wait(3.5f);
             }
-            Assert.Equal(MenuManager.Screens.Revive, Screen);
+            Assert.Equal(MenuManager.Screens.Revive, CurrentScreen);
         }
 
         [Fact]
@@ -496,7 +472,7 @@ namespace Tests
             GameHost.Wait(2);
             Assert.Equal(5, State.Battery);
             Assert.False(Hero.IsPlayerDead);
-            Assert.Equal(MenuManager.Screens.Game, Screen);
+            Assert.Equal(MenuManager.Screens.Game, CurrentScreen);
 
             GameHost.Wait(3);
             DieByMonsters();
@@ -510,12 +486,12 @@ namespace Tests
             Assert.Equal("4", Text(panel + "buttons/btnBuyRevive/Text"));
             GameHost.Click(panel + "buttons/btnBuyRevive");
             GameHost.Wait(1);
-            Assert.Equal(MenuManager.Screens.BatteriesPopup, Screen);
+            Assert.Equal(MenuManager.Screens.BatteriesPopup, CurrentScreen);
             GameHost.Click("MenuManager/BuyBatteriesPopup/Panel/btnBuy");
             GameHost.Wait(1);
             Assert.True(Logged("[billing] purchase com.elnodor.dashmasters.batteries ended unpaid"));
             Assert.Equal(3, State.Battery);
-            Assert.Equal(MenuManager.Screens.Revive, Screen);
+            Assert.Equal(MenuManager.Screens.Revive, CurrentScreen);
             Assert.Equal("4", Text(panel + "buttons/btnBuyRevive/Text"));
 
             int blocks = Stats.Blocks;
@@ -523,7 +499,7 @@ namespace Tests
             GameHost.Wait(2);
             Assert.Equal("death_go_drawn", GameManager.Instance.GetCurrentDeath());
             GameHost.Wait(3);
-            Assert.Equal(MenuManager.Screens.Scores, Screen);
+            Assert.Equal(MenuManager.Screens.Scores, CurrentScreen);
             GameHost.Wait(8);
             Assert.Equal(blocks.ToString(), Text("MenuManager/GameEnd/GameEnd/lower_part/distanceText"));
             Assert.Equal(blocks, State.BestDistance);
@@ -549,7 +525,7 @@ namespace Tests
             DieByMonsters();
             Assert.False(GameHost.FindPath("MenuManager/ReviveMenu/Panel/buttons/btnVideo").activeSelf);
             GameHost.Wait(9);
-            Assert.Equal(MenuManager.Screens.Scores, Screen);
+            Assert.Equal(MenuManager.Screens.Scores, CurrentScreen);
             GameHost.Wait(6);
             int coins = State.Coins;
             int session = Stats.Coins + SessionStatsManager.Instance.GetRewardForDistance();
@@ -571,7 +547,7 @@ namespace Tests
             DieByMonsters();
             GameHost.Click("MenuManager/ReviveMenu/Panel/buttons/btnClose");
             GameHost.Wait(5);
-            Assert.Equal(MenuManager.Screens.Scores, Screen);
+            Assert.Equal(MenuManager.Screens.Scores, CurrentScreen);
         }
 
         [Fact]
@@ -581,12 +557,12 @@ namespace Tests
             DieByMonsters();
             GameHost.Click("MenuManager/ReviveMenu/Panel/buttons/btnClose");
             GameHost.Wait(5);
-            Assert.Equal(MenuManager.Screens.Scores, Screen);
+            Assert.Equal(MenuManager.Screens.Scores, CurrentScreen);
             var oldHero = Hero;
             GameHost.Click("MenuManager/GameEnd/GameEnd/bottom_part/btnTryAgain");
             GameHost.Wait(8);
             Assert.True(oldHero == null);
-            Assert.Equal(MenuManager.Screens.Boosters, Screen);
+            Assert.Equal(MenuManager.Screens.Boosters, CurrentScreen);
             Assert.True(Logged("start_flight_restart"));
 
             GameHost.Tap(540, 960);
@@ -596,22 +572,22 @@ namespace Tests
             GameHost.Wait(5);
             GameHost.Click("MenuManager", "RestartAndGoToUpgrades");
             GameHost.Wait(4);
-            Assert.Equal(MenuManager.Screens.Upgrades, Screen);
+            Assert.Equal(MenuManager.Screens.Upgrades, CurrentScreen);
             GameHost.Key(KeyCode.Escape);
             GameHost.Wait(2.5f);
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
 
             RunToScores();
             GameHost.Click("MenuManager", "RestartAndGoToMissions");
             GameHost.Wait(4);
-            Assert.Equal(MenuManager.Screens.Missions, Screen);
+            Assert.Equal(MenuManager.Screens.Missions, CurrentScreen);
             GameHost.Key(KeyCode.Escape);
             GameHost.Wait(2.5f);
 
             RunToScores();
             GameHost.Key(KeyCode.Escape);
             GameHost.Wait(4);
-            Assert.Equal(MenuManager.Screens.Main, Screen);
+            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
             Assert.Equal(1, Engine.SceneObjects.Count(o => o.name == "MenuManager"));
             AssertNoErrors();
         }

@@ -116,6 +116,33 @@ namespace Tests
 
         public static bool IsOpen(string menu) { return Find<GameFramework.Menu>("MenuManager/" + menu).isOpen; }
 
+        public static MenuManager.Screens CurrentScreen { get { return MenuManager.Instance.GetCurrentScreen(); } }
+
+        public static void Click(string path, float wait = 1f)
+        {
+            GameHost.Click(path);
+            GameHost.Wait(wait);
+        }
+
+        public static void Back(float wait = 1f)
+        {
+            GameHost.Key(KeyCode.Escape);
+            GameHost.Wait(wait);
+        }
+
+        /// <summary>A save past the tutorial, where the rate prompt was answered on this version, at the main menu.</summary>
+        public static void NewSaveAfterTutorial(Action<StoreData.GameState> setUp = null)
+        {
+            NewSave();
+            TutorialDone();
+            PlayerPrefs.SetInt("Rated", 1);
+            PlayerPrefs.SetString("RatedVersion", Application.version);
+            setUp?.Invoke(State);
+            StoreDataSingleton.GetInstance().StoreDataPool.Dump();
+            Restart();
+            ToMainMenu();
+        }
+
         /// <summary>The tutorial mission done and its reward claimed, as after a first run.</summary>
         public static void TutorialDone()
         {
