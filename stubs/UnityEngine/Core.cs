@@ -11,21 +11,22 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float _time, _unscaledTime, _deltaTime, _unscaledDeltaTime, _fixedTime;
+        static double _time, _unscaledTime, _fixedTime;
+        static float _deltaTime, _unscaledDeltaTime;
         static bool _inFixed;
 
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
 
-        public static float time { get { return _inFixed ? _fixedTime : _time; } }
-        public static float unscaledTime { get { return _unscaledTime; } }
+        public static float time { get { return (float)(_inFixed ? _fixedTime : _time); } }
+        public static float unscaledTime { get { return (float)_unscaledTime; } }
         public static float deltaTime { get { return _inFixed ? fixedDeltaTime : _deltaTime; } }
         public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
-        public static float fixedTime { get { return _fixedTime; } }
+        public static float fixedTime { get { return (float)_fixedTime; } }
         public static int frameCount { get; private set; }
 
         /// <summary>Real time of this machine's run, advanced by the frames the host runs.</summary>
-        public static float realtimeSinceStartup { get { return _unscaledTime; } }
+        public static float realtimeSinceStartup { get { return (float)_unscaledTime; } }
 
         internal static void BeginFrame(float dt)
         {
@@ -35,6 +36,9 @@ namespace UnityEngine
             _time += _deltaTime;
             frameCount++;
         }
+
+        /// <summary>Fixed steps keep up with game time but never run ahead of it.</summary>
+        internal static bool NextFixedStepDue() { return _fixedTime + fixedDeltaTime <= _time + 1e-9; }
 
         internal static void BeginFixed()
         {
@@ -46,7 +50,8 @@ namespace UnityEngine
 
         internal static void ResetClock()
         {
-            _time = _unscaledTime = _deltaTime = _unscaledDeltaTime = _fixedTime = 0;
+            _time = _unscaledTime = _fixedTime = 0;
+            _deltaTime = _unscaledDeltaTime = 0;
             timeScale = 1f;
             frameCount = 0;
         }

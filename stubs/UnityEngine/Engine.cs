@@ -27,7 +27,6 @@ namespace UnityEngine
         static readonly List<Action> _updateHooks = new List<Action>();
         static readonly Dictionary<(Type, string, int), MethodInfo> _methodCache = new Dictionary<(Type, string, int), MethodInfo>();
         static int _suspend;
-        static float _fixedAccumulator;
         static bool _sceneLoadPending;
         static bool _quitPending;
 
@@ -112,7 +111,6 @@ namespace UnityEngine
             _destroyQueue.Clear();
             _updateHooks.Clear();
             _suspend = 0;
-            _fixedAccumulator = 0;
             _sceneLoadPending = false;
             _quitPending = false;
             HasQuit = false;
@@ -542,10 +540,8 @@ namespace UnityEngine
             Time.BeginFrame(dt);
             CallStarts();
 
-            _fixedAccumulator += Time.deltaTime;
-            while (_fixedAccumulator >= Time.fixedDeltaTime)
+            while (Time.NextFixedStepDue())
             {
-                _fixedAccumulator -= Time.fixedDeltaTime;
                 Time.BeginFixed();
                 foreach (var mb in _behaviours.ToArray())
                 {
@@ -648,7 +644,8 @@ namespace UnityEngine
         internal static void DestroyLater(Object obj, float delay)
         {
             if ((object)obj == null || obj._destroyed) return;
-            _destroyQueue.Add(new Timed { Target = obj, At = Time.time + delay });
+            // Without a delay it goes at the end of this frame, whatever the clock reads then.
+            _destroyQueue.Add(new Timed { Target = obj, At = delay <= 0 ? float.NegativeInfinity : Time.time + delay });
         }
 
         static void ProcessDestroys()
