@@ -242,6 +242,8 @@ namespace Host
                 s.Append("  lives " + Lit(hud.transform.Find("lives").gameObject, "life_on"));
                 s.AppendLine("  energy " + Lit(hud.transform.Find("energy").gameObject, "energy_on"));
             }
+            var fps = FindPath("Debug/FPSMeter");
+            if (fps != null && fps.activeInHierarchy) s.AppendLine("fps meter: " + fps.GetComponent<TMP_Text>().text.Replace("\n", " / "));
             if (GUILayout.LastFrame.Count > 0) s.AppendLine("gui: " + string.Join(" | ", GUILayout.LastFrame.Select(l => l.Replace("\n", " "))));
             s.AppendLine("---");
             return s.ToString();
