@@ -232,6 +232,13 @@ namespace Tests
             Assert.Same(GameHost.FindPath("protagonist/hero1/root").transform, PlayerController.Instance.GetRoot());
         }
 
+        /// <summary>A product id of the InAppPurchase table, by its ending.</summary>
+        static string ProductId(string ending)
+        {
+            var table = DesignDataSingleton.GetInstance().DDPool.GetData<DesignData.InAppPurchase>();
+            return Enumerable.Range(0, table.GetLineCount()).Select(i => table.Get(i).PurchaseID).Single(id => id.EndsWith(ending));
+        }
+
         [Fact]
         public void ShopPurchasesEndUnpaidAndThePaidMultiplierHidesItsCard()
         {
@@ -250,9 +257,9 @@ namespace Tests
             Assert.False(State.IsCoinMultiplierEnabled);
             Assert.True(GameHost.FindPath(panel + "item1/btnBuy").activeSelf);
 
-            InAppManager.Instance.MarkPaid("com.elnodor.dashmasters.pack1");
+            InAppManager.Instance.MarkPaid(ProductId(".pack1"));
             Assert.Equal(2010, State.Coins);
-            InAppManager.Instance.MarkPaid("com.elnodor.dashmasters.2x_coins");
+            InAppManager.Instance.MarkPaid(ProductId(".2x_coins"));
             Back(1);
             Click("MenuManager/MainMenu/Panel/btnShop");
             Assert.False(GameHost.FindPath(panel + "item1/btnBuy").activeSelf);

@@ -489,7 +489,7 @@ namespace Tests
             Assert.Equal(MenuManager.Screens.BatteriesPopup, CurrentScreen);
             GameHost.Click("MenuManager/BuyBatteriesPopup/Panel/btnBuy");
             GameHost.Wait(1);
-            Assert.True(Logged("[billing] purchase com.elnodor.dashmasters.batteries ended unpaid"));
+            Assert.True(Log.Any(l => l.StartsWith("[billing] purchase") && l.EndsWith(".batteries ended unpaid")));
             Assert.Equal(3, State.Battery);
             Assert.Equal(MenuManager.Screens.Revive, CurrentScreen);
             Assert.Equal("4", Text(panel + "buttons/btnBuyRevive/Text"));
