@@ -65,11 +65,6 @@ namespace Host
             return go;
         }
 
-        public static T Get<T>(Transform parent, string path) where T : Component
-        {
-            return parent.Find(path).GetComponent<T>();
-        }
-
         public static TextMeshProUGUI Text(Transform parent, string path, string text = "")
         {
             var t = Ui(parent, path, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
@@ -150,13 +145,6 @@ namespace Host
         public static void SetClip(GameObject go, string clip, float length)
         {
             go.GetComponent<Animation>().clipLengths.Add(new Animation.ClipLength { name = clip, length = length });
-        }
-
-        public static List<Transform> Children(Transform parent)
-        {
-            var list = new List<Transform>();
-            foreach (Transform t in parent) list.Add(t);
-            return list;
         }
     }
 }

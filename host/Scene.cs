@@ -42,20 +42,7 @@ namespace Host
             }
         }
 
-        static GameObject Find(string path)
-        {
-            string[] parts = path.Split(new[] { '/' }, 2);
-            foreach (var go in Engine.SceneObjects)
-            {
-                if (go.transform.parent == null && go.name == parts[0])
-                {
-                    return parts.Length == 1 ? go : go.transform.Find(parts[1])?.gameObject;
-                }
-            }
-            return null;
-        }
-
-        static T Comp<T>(string path) where T : Component { return Find(path).GetComponent<T>(); }
+        static T Comp<T>(string path) where T : Component { return GameHost.FindPath(path).GetComponent<T>(); }
 
         // ------------------------------------------------------------------ world
 
@@ -448,7 +435,7 @@ namespace Host
 
         static GameObject Hud()
         {
-            var hud = Find("MenuManager/GameMenu");
+            var hud = GameHost.FindPath("MenuManager/GameMenu");
             var t = hud.transform;
             var currency = Ui(t, "HUD", typeof(GameCurrency));
             Text(currency.transform, "CoinsText");
@@ -561,9 +548,9 @@ namespace Host
         {
             var gm = Comp<GameManager>("GameManager");
             gm.ComboChecker = Comp<ComboChecker>("GameManager");
-            gm.go_protagonist = Find("protagonist");
-            gm.mainCamera = Find("Cameras/Main Camera");
-            gm.uiCamera = Find("Cameras/UI Camera");
+            gm.go_protagonist = GameHost.FindPath("protagonist");
+            gm.mainCamera = GameHost.FindPath("Cameras/Main Camera");
+            gm.uiCamera = GameHost.FindPath("Cameras/UI Camera");
 
             var camera = Comp<MainCamera>("Cameras/Main Camera");
             camera.OffsetFromPlayerInDeath = new Vector3(0, 2, -10);
@@ -571,17 +558,17 @@ namespace Host
 
             var main = Comp<MainMenu>("MenuManager/MainMenu");
             string panel = "MenuManager/MainMenu/Panel/";
-            Field.Set(main, "NewAchievementSign", Find(panel + "btnMissions/newSign"));
-            Field.Set(main, "NewUpgradeSign", Find(panel + "btnUpgrades/newSign"));
-            Field.Set(main, "NewSkinSign", Find(panel + "btnSkin/newSign"));
-            Field.Set(main, "MissionsButton", Find(panel + "btnMissions"));
-            Field.Set(main, "UpgradesButton", Find(panel + "btnUpgrades"));
-            Field.Set(main, "SettingsButton", Find(panel + "btnSettings"));
-            Field.Set(main, "ShopButton", Find(panel + "btnShop"));
-            Field.Set(main, "SkinButton", Find(panel + "btnSkin"));
-            Field.Set(main, "GameCenterButton", Find(panel + "btnGameCenter"));
-            Field.Set(main, "RouletteButton", Find(panel + "btnRoulette"));
-            Field.Set(main, "RouletteExplSign", Find(panel + "btnRoulette/explSign"));
+            Field.Set(main, "NewAchievementSign", GameHost.FindPath(panel + "btnMissions/newSign"));
+            Field.Set(main, "NewUpgradeSign", GameHost.FindPath(panel + "btnUpgrades/newSign"));
+            Field.Set(main, "NewSkinSign", GameHost.FindPath(panel + "btnSkin/newSign"));
+            Field.Set(main, "MissionsButton", GameHost.FindPath(panel + "btnMissions"));
+            Field.Set(main, "UpgradesButton", GameHost.FindPath(panel + "btnUpgrades"));
+            Field.Set(main, "SettingsButton", GameHost.FindPath(panel + "btnSettings"));
+            Field.Set(main, "ShopButton", GameHost.FindPath(panel + "btnShop"));
+            Field.Set(main, "SkinButton", GameHost.FindPath(panel + "btnSkin"));
+            Field.Set(main, "GameCenterButton", GameHost.FindPath(panel + "btnGameCenter"));
+            Field.Set(main, "RouletteButton", GameHost.FindPath(panel + "btnRoulette"));
+            Field.Set(main, "RouletteExplSign", GameHost.FindPath(panel + "btnRoulette/explSign"));
             Field.Set(main, "_rouletteMenu", Comp<RouletteMenu>("MenuManager/RouletteMenu"));
             Field.Set(main, "_androidGameCenterSprite", Sprite("play_services"));
 
@@ -593,11 +580,11 @@ namespace Host
             };
 
             var upgrades = Comp<UpgradesMenu>("MenuManager/UpgradesMenu");
-            upgrades.DefaultSelection = Find("MenuManager/UpgradesMenu/Panel/tabs_group_on/container1/health");
+            upgrades.DefaultSelection = GameHost.FindPath("MenuManager/UpgradesMenu/Panel/tabs_group_on/container1/health");
 
             var boosters = Comp<BoostersMenu>("MenuManager/BoostMenu");
             var popup = Comp<BoostersPopupMenu>("MenuManager/BoostPopup");
-            popup.DefaultSelection = Find("MenuManager/BoostPopup/Panel/buttons/btnUpgradeBuy");
+            popup.DefaultSelection = GameHost.FindPath("MenuManager/BoostPopup/Panel/buttons/btnUpgradeBuy");
 
             var playground = Comp<Playground>("Playground");
             playground.Levels = new[] { 15, 25, 35, 45, 60 };
@@ -631,7 +618,7 @@ namespace Host
             skins.skins = new SkinsManager.HeroSkin[SkinsManager.SKINS_COUNT];
             for (int s = 0; s < SkinsManager.SKINS_COUNT; s++)
             {
-                var hero = Find("protagonist/hero" + (s + 1));
+                var hero = GameHost.FindPath("protagonist/hero" + (s + 1));
                 var skin = new SkinsManager.HeroSkin { Hero = hero, Variations = new SkinsManager.SkinVariation[SkinsManager.VARIATIONS_COUNT] };
                 for (int v = 0; v < SkinsManager.VARIATIONS_COUNT; v++)
                 {

@@ -152,8 +152,6 @@ namespace Tests
             StoreDataSingleton.GetInstance().StoreDataPool.Dump();
         }
 
-        public static IEnumerable<string> Errors { get { return Engine.Errors; } }
-
         public static void AssertNoErrors()
         {
             Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors.Take(2)));

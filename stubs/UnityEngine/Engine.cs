@@ -259,6 +259,11 @@ namespace UnityEngine
             // object that already reads as inactive.
             var subtree = go._transform.SelfAndDescendants().Where(t => t._go.activeInHierarchy).ToList();
             go._activeSelf = false;
+            Deactivate(subtree);
+        }
+
+        static void Deactivate(IEnumerable<Transform> subtree)
+        {
             foreach (var t in subtree)
             {
                 foreach (var c in t._go._components.ToArray())
@@ -267,7 +272,6 @@ namespace UnityEngine
                     if (c is Renderer r) r.SetVisible(false);
                 }
             }
-            go._activeSelf = true;
         }
 
         internal static void OnActivated(GameObject go)
@@ -281,17 +285,7 @@ namespace UnityEngine
             if (_suspend > 0 || go._isAsset) return;
             bool now = go.activeInHierarchy;
             if (now && !wasActive) RunActivation(go._transform);
-            else if (!now && wasActive)
-            {
-                foreach (var t in go._transform.SelfAndDescendants())
-                {
-                    foreach (var c in t._go._components.ToArray())
-                    {
-                        if (c is MonoBehaviour mb) DeactivateBehaviour(mb);
-                        if (c is Renderer r) r.SetVisible(false);
-                    }
-                }
-            }
+            else if (!now && wasActive) Deactivate(go._transform.SelfAndDescendants().ToList());
         }
 
         internal static void OnEnabledChanged(Behaviour b)

@@ -186,10 +186,13 @@ namespace UnityEngine
 
         internal static void ResetContacts() { _contacts = new HashSet<(Collider2D, Collider2D)>(); }
 
-        static bool Live(Collider2D c)
+        static bool Live(Collider2D c) { return Live(c, out _); }
+
+        static bool Live(Collider2D c, out Rigidbody2D body)
         {
+            body = null;
             if (c._destroyed || !c.enabled || c._go._isAsset || !c._go.activeInHierarchy) return false;
-            var body = c.attachedRigidbody;
+            body = c.attachedRigidbody;
             return body == null || body.simulated;
         }
 
@@ -200,17 +203,24 @@ namespace UnityEngine
                 if (!body._destroyed && body.simulated && !body._go._isAsset && body._go.activeInHierarchy) body.Integrate(dt);
             }
 
-            var colliders = Engine._colliders.Where(Live).ToList();
-            var moving = colliders.Where(c => c.attachedRigidbody != null).ToList();
+            // Each live collider with its body (null for a static one), read once a step.
+            var bodyOf = new Dictionary<Collider2D, Rigidbody2D>();
+            foreach (var c in Engine._colliders)
+            {
+                if (Live(c, out var body)) bodyOf[c] = body;
+            }
             var now = new HashSet<(Collider2D, Collider2D)>();
             var started = new List<(Collider2D, Collider2D)>();
-            foreach (var a in moving)
+            foreach (var pairA in bodyOf)
             {
-                var bodyA = a.attachedRigidbody;
-                foreach (var b in colliders)
+                var a = pairA.Key;
+                var bodyA = pairA.Value;
+                if (bodyA == null) continue;
+                foreach (var pairB in bodyOf)
                 {
+                    var b = pairB.Key;
                     if (a == b) continue;
-                    var bodyB = b.attachedRigidbody;
+                    var bodyB = pairB.Value;
                     if (bodyA == bodyB) continue;
                     // A pair of two bodies is looked at once, from the collider that sorts first.
                     if (bodyB != null && a.GetHashCode() > b.GetHashCode()) continue;
