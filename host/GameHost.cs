@@ -35,7 +35,7 @@ namespace Host
             Frames((int)Math.Round(seconds / FrameTime));
         }
 
-        /// <summary>Ends the game as the platform does: OnApplicationQuit, then the loop stops.</summary>
+        /// <summary>Ends the game as the platform does: OnApplicationPause(true), OnApplicationQuit, then the loop stops.</summary>
         public static void Quit()
         {
             if (Engine.HasQuit) return;

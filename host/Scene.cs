@@ -265,7 +265,7 @@ namespace Host
             Field.Set(s, "MoreGamesButton", Button(settings.transform, "Panel/btnMoreGames", s, "MoreGamesClicked"));
             Button(settings.transform, "Panel/btnFacebook", s, "FacebookClicked");
             Button(settings.transform, "Panel/btnGpsConnect", s, "GpsConnectClicked");
-            Inactive(Button(settings.transform, "Panel/btnGpsDisconnect", s, "GpsDisconnectClicked"));
+            Button(settings.transform, "Panel/btnGpsDisconnect", s, "GpsDisconnectClicked");
             Button(settings.transform, "Panel/btnGpsAchievements", s, "GpsAchievementsClicked");
             Button(settings.transform, "Panel/btnGpsLeaderboards", s, "GpsLeaderboardClicked");
             Button(settings.transform, "Panel/btnGameCenter", s, "GameCenterClicked");

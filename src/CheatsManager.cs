@@ -237,10 +237,12 @@ public class CheatsManager : MonoBehaviour
             
             if (GUILayout.Button("Reset gift timer"))
             {
+                GiftMenu.ResetTimer();
             }
             
             if (GUILayout.Button("Reset roulette timer"))
             {
+                Roulette.Roulette.ResetTimer();
             }
         }
     }

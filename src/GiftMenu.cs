@@ -178,6 +178,16 @@ public class GiftMenu : Menu
         return ret;
     }
 
+    /// <summary>
+    /// Makes the gift due now, in the save and in the shared timer.
+    /// </summary>
+    public static void ResetTimer()
+    {
+        StoreDataSingleton.GetInstance().StoreDataPool.Get<StoreData.GameState>().LastDailyBonusPlayTime = 0;
+        timer.SetFrom(0);
+        StoreDataSingleton.GetInstance().StoreDataPool.Dump();
+    }
+
     public void ConsumeGift()
     {
         // Each call adds the full prize, so the second call after a video gives the doubled total.

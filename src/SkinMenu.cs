@@ -191,10 +191,10 @@ public class SkinMenu : Menu {
     }
     
     public void SelectClicked() {
-        // Owned variations are selected automatically in UpdateSelectButton, so pressing here only
-        // plays a sound.
+        // Owned variations are selected automatically in UpdateSelectButton and "coming soon" ones
+        // are not for sale, so pressing here only plays a sound.
         bool hasSkin = SkinsManager.Instance.HasSkin(_shownSkin, _shownVariation);
-        if (hasSkin) {
+        if (hasSkin || !SkinsManager.Instance.SkinAvailable(_shownSkin, _shownVariation)) {
             SoundManager.PlaySoundUI("Button_Press");
             return;
         }

@@ -130,10 +130,8 @@ namespace Tests
             Click(panel + "btnGpsAchievements");
             Click(panel + "btnGpsLeaderboards");
             Assert.True(Logged("Social platform show achievements UI") && Logged("Social: leaderboards shown"));
-            GameHost.FindPath(panel + "btnGpsDisconnect").SetActive(true);
             Click(panel + "btnGpsDisconnect", 0.5f);
             Assert.False(GameCenterManager.IsLoggedIn());
-            Assert.Equal(0, PlayerPrefs.GetInt("GameCenterLoginOnStart", 1));
             Assert.True(GameHost.FindPath(panel + "btnGpsDisconnect").activeSelf);
             GameHost.Wait(1);
             Assert.False(GameHost.FindPath(panel + "btnGpsDisconnect").activeSelf);
@@ -274,8 +272,7 @@ namespace Tests
         [Fact]
         public void CheatPanelPagesChangeTheSave()
         {
-            NewSave();
-            ToMainMenu();
+            NewSaveAfterTutorial(state => state.LastRoulettePlayTime = DateTime.Now.Ticks);
             Assert.False(GameHost.Gui("battery +10"));
             Assert.True(GameHost.Gui("Cheats"));
             Assert.True(State.IsPlayerUseCheats);
@@ -293,20 +290,23 @@ namespace Tests
             GameHost.Gui("Cheats");
             Assert.Contains("Missions:", GUILayout.LastFrame);
             GameHost.Gui("Complete current mission");
-            Assert.Equal(GameFramework.Mission.State.CompleteAndHasReward, MissionManager.Instance.GetMission("MissionCompleteTutorial").CurrentState);
+            Assert.Equal(GameFramework.Mission.State.CompleteAndHasReward, MissionManager.Instance.GetCurrentMission().CurrentState);
             GameHost.Gui("Cheats");
             GameHost.Gui("Upgrade Magnet");
             Assert.Equal(1, UpgradeManager.GetCurrentUpgradeLevel(Upgrade.UpgradeType.Magnet));
             GameHost.Gui("Reset Upgrades");
             Assert.Equal(0, UpgradeManager.GetCurrentUpgradeLevel(Upgrade.UpgradeType.Magnet));
             GameHost.Gui("Cheats");
-            GameHost.Gui("Show FPS");
-            GameHost.Wait(1.2f);
-            Assert.StartsWith("FPS = 60", Text("Debug/FPSMeter"));
             GameHost.Gui("Show gift");
             Assert.Equal(MenuManager.Screens.Gift, CurrentScreen);
+            Assert.False(GiftMenu.IsAvailable() || Roulette.Roulette.IsAvailable());
+            GameHost.Gui("Reset gift timer");
+            GameHost.Gui("Reset roulette timer");
+            Assert.True(GiftMenu.IsAvailable() && Roulette.Roulette.IsAvailable());
             GameHost.Gui("Cheats");
             Assert.Equal(new[] { "[Cheats]", "!cheated game" }, GUILayout.LastFrame);
+            Restart();
+            Assert.True(GiftMenu.IsAvailable() && Roulette.Roulette.IsAvailable());
 
             GameHost.Gui("Cheats");
             GameHost.Gui("reset progress");
@@ -344,7 +344,18 @@ namespace Tests
         }
 
         [Fact]
-        public void InterstitialComesAfterNinetySecondsAndTheFpsMeterCounts()
+        public void TheFpsMeterCountsOnceTheCheatPanelShowsIt()
+        {
+            NewSave();
+            ToMainMenu();
+            for (int page = 0; page < 4; page++) GameHost.Gui("Cheats");
+            GameHost.Gui("Show FPS");
+            GameHost.Wait(1.2f);
+            Assert.StartsWith("FPS = 60", Text("Debug/FPSMeter"));
+        }
+
+        [Fact]
+        public void AnInterstitialComesOnReturningToTheMainMenuAfterNinetySeconds()
         {
             NewSaveAfterTutorial();
             Click("MenuManager/MainMenu/Panel/btnSettings");

@@ -219,8 +219,14 @@ namespace Tests
             Assert.True(GameHost.FindPath("protagonist/hero2").activeSelf);
             Assert.False(GameHost.FindPath("protagonist/hero1").activeSelf);
             Assert.Same(GameHost.FindPath("protagonist/hero2/root").transform, PlayerController.Instance.GetRoot());
+            State.Coins = 3000;
+            Click(panel + "Items/item1");
+            Assert.Equal("<sprite=1>2500", Text(panel + "Button/btnBuy/Text"));
             Click(panel + "Items/item2");
             Assert.Equal("Coming soon", Text(panel + "Button/btnLock/Text"));
+            Click(panel + "Button/btnLock");
+            Assert.Equal(3000, State.Coins);
+            Assert.False(SkinsManager.Instance.HasSkin(1, 2));
             Click(panel + "btnClose");
             Assert.True(GameHost.FindPath("protagonist/hero1").activeSelf);
             Assert.Equal("hero1_v2_body", BodyMaterial(1));

@@ -535,6 +535,9 @@ namespace Tests
             Assert.Equal(coins + session, State.Coins);
             Assert.False(Find<UnityEngine.UI.Button>("MenuManager/GameEnd/GameEnd/lower_part/btnCoinsx2").interactable);
             Assert.Equal(State.Coins.ToString(), Text("MenuManager/CurrencyMenu/CoinsText"));
+            Back(4);
+            QuitAndRestart();
+            Assert.Equal(coins + session, State.Coins);
         }
     
         /// <summary>From the main menu: a run, a death, the revive menu closed, the scores.</summary>

@@ -96,6 +96,18 @@ namespace Roulette
                        .Elapsed(DateTime.Now.Ticks) > Timer.MinutesToTicks(NextSessionDelayMinutes);
         }
 
+        /// <summary>
+        /// Makes the wheel ready now, in the save and in the shared timer.
+        /// </summary>
+        public static void ResetTimer()
+        {
+            StoreDataSingleton.GetInstance()
+                    .StoreDataPool.Get<StoreData.GameState>()
+                    .LastRoulettePlayTime = 0;
+            timer.SetFrom(0);
+            StoreDataSingleton.GetInstance().StoreDataPool.Dump();
+        }
+
         [ContextMenu("DbgShowTime")]
         void DbgShowTime()
         {

@@ -584,6 +584,8 @@ namespace UnityEngine
             }
             if (_quitPending && !HasQuit)
             {
+                // A phone app always passes through pause before it ends.
+                Broadcast("OnApplicationPause", true);
                 Broadcast("OnApplicationQuit");
                 PlayerPrefs.Save();
                 HasQuit = true;
