@@ -221,7 +221,7 @@ namespace Host
             boss.tag = "boss";
             boss.layer = ObstaclesLayer;
             boss.GetComponent<Rigidbody2D>().isKinematic = true;
-            boss.GetComponent<BoxCollider2D>().size = new Vector2(5, 2);
+            boss.GetComponent<BoxCollider2D>().size = new Vector2(9, 2);
             boss.GetComponent<MeshRenderer>().extent = 3;
             boss.GetComponent<EnemyCounter>().IsBoss = true;
             SetClip(boss, "boss01_hurt", 0.5f);

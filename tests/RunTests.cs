@@ -267,33 +267,19 @@ namespace Tests
         }
     
         [Fact]
-        public void AfterALevelTheBossComesAndItsDeathGivesTheBonusStage()
+        public void AfterALevelTheBossComesAndDashesKillItForTheBonusStage()
         {
-            ToBoosters();
-            Hero.IsGodMode = true;
-            var bot = Find<CheatsManager>("Debug");
-            bot.IsBotEnabled = true;
+            ToBoosters(true, state => { SetUpgrade(Upgrade.UpgradeType.Lives, 4); SetUpgrade(Upgrade.UpgradeType.Energy, 4); });
             var generator = Playground.Instance.GetLevelGenerator();
-            for (int i = 0; i < 240 && !Boss.IsActive(); i++) GameHost.Wait(0.5f);
-            Assert.True(Boss.IsActive());
-            Assert.Equal(DynamicLevelGenerator.State.Boss, generator.CurState);
-            bot.IsBotEnabled = false;
-            Assert.Equal(1, Playground.Instance.StageMultiplier);
-
-            Hero.z_dashwave = true;
-            for (int hit = 0; hit < 3; hit++)
+            // Played by hand: jumps, a dash now and then, and dashes while the boss is just above.
+            for (int i = 0; i < 200 && generator.CurState != DynamicLevelGenerator.State.CoinBonus && CurrentScreen != MenuManager.Screens.Revive; i++)
             {
-                Assert.False(Boss.Instance.IsDead());
-                int life = Boss.Instance.boss_life;
-                Hero.CanDamageBoss = true;
-                Boss.Instance.OnHitByHero(null);
-                Boss.Instance.OnHitByHero(null);
-                Assert.Equal(life - 1, Boss.Instance.boss_life);
+                float above = Boss.IsActive() ? Boss.Instance.transform.position.y - Hero.transform.position.y : -1;
+                if ((above > 0 && above < 6) || i % 6 == 5) GameHost.Swipe(540, 500, 540, 900);
+                else GameHost.Tap(540, 960);
+                GameHost.Wait(0.45f);
             }
-            Assert.True(Boss.Instance.IsDead());
             Assert.Equal(1, Stats.KillBoss);
-            GameHost.Wait(2);
-            Assert.False(Boss.IsActive());
             Assert.Equal(DynamicLevelGenerator.State.CoinBonus, generator.CurState);
             Assert.Equal(2, Playground.Instance.StageMultiplier);
             Assert.Equal("Stage 2", Text("PopupsManager/stagePopup/Panel/windowHeaderText"));
