@@ -21,39 +21,28 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset,
         Linear,
         InQuad,
         OutQuad,
-        InOutQuad,
         InCubic,
-        OutCubic,
         InBack,
         OutBack,
-        InBounce,
         OutBounce
     }
 
     public enum PathType
     {
-        Linear,
         CatmullRom
     }
 
     public enum PathMode
     {
-        Ignore,
-        Full3D,
-        TopDown2D,
-        Sidescroller2D
+        TopDown2D
     }
 
     public enum RotateMode
     {
-        Fast,
-        FastBeyond360,
-        WorldAxisAdd,
-        LocalAxisAdd
+        Fast
     }
 
     public abstract class Tween
@@ -73,8 +62,6 @@ namespace DG.Tweening
         bool _started;
 
         public bool IsActive() { return !killed; }
-
-        public bool IsComplete() { return complete; }
 
         internal bool Matches(object targetOrId)
         {
@@ -230,14 +217,10 @@ namespace DG.Tweening
             {
                 case Ease.Linear: return k;
                 case Ease.InQuad: return k * k;
-                case Ease.Unset:
                 case Ease.OutQuad: return k * (2 - k);
-                case Ease.InOutQuad: return k < 0.5f ? 2 * k * k : -1 + (4 - 2 * k) * k;
                 case Ease.InCubic: return k * k * k;
-                case Ease.OutCubic: { float f = k - 1; return f * f * f + 1; }
                 case Ease.InBack: return k * k * ((s + 1) * k - s);
                 case Ease.OutBack: { float f = k - 1; return f * f * ((s + 1) * f + s) + 1; }
-                case Ease.InBounce: return 1 - Bounce(1 - k);
                 case Ease.OutBounce: return Bounce(k);
                 default: return k;
             }

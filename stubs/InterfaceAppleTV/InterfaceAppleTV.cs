@@ -12,11 +12,10 @@ public class InterfaceAppleTV
         get { return _instance ?? (_instance = new InterfaceAppleTV()); }
     }
 
-    bool _canQuit;
-
     public static float GetVerticalAxis() { return 0f; }
 
-    public void SetCanQuit(bool canQuit) { _canQuit = canQuit; }
+    /// <summary>The remote's menu button is not here, so there is nothing to let quit.</summary>
+    public void SetCanQuit(bool canQuit) { }
 
     public void SetSelection(GameObject selection)
     {

@@ -19,8 +19,6 @@ namespace PathologicalGames
 
         public SpawnPool this[string key] { get { return _pools[key]; } }
 
-        public bool ContainsKey(string key) { return _pools.ContainsKey(key); }
-
         internal void Add(SpawnPool pool) { _pools[pool.poolName] = pool; }
 
         internal void Remove(SpawnPool pool)

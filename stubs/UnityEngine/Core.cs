@@ -22,7 +22,6 @@ namespace UnityEngine
         public static float unscaledTime { get { return (float)_unscaledTime; } }
         public static float deltaTime { get { return _inFixed ? fixedDeltaTime : _deltaTime; } }
         public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
-        public static float fixedTime { get { return (float)_fixedTime; } }
         public static int frameCount { get; private set; }
 
         /// <summary>Real time of this machine's run, advanced by the frames the host runs.</summary>
@@ -59,23 +58,14 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow
+        A = 97,
+        S = 115
     }
 
     public enum TouchPhase
     {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Began
     }
 
     public struct Touch
@@ -88,7 +78,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
-        static bool _mouseDown, _mouseUp, _mouseHeld;
+        static bool _mouseDown, _mouseUp;
 
         public static Vector3 mousePosition { get; private set; }
 
@@ -102,21 +92,17 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) { return button == 0 && _mouseUp; }
 
-        public static bool GetMouseButton(int button) { return button == 0 && _mouseHeld; }
-
         /// <summary>The host presses the pointer at a screen point for the next frame.</summary>
         public static void PressPointer(float x, float y)
         {
             mousePosition = new Vector3(x, y, 0);
             _mouseDown = true;
-            _mouseHeld = true;
         }
 
         public static void ReleasePointer(float x, float y)
         {
             mousePosition = new Vector3(x, y, 0);
             _mouseUp = true;
-            _mouseHeld = false;
         }
 
         public static void PressKey(KeyCode key) { _keysDown.Add(key); }
@@ -131,7 +117,6 @@ namespace UnityEngine
         internal static void Clear()
         {
             EndFrame();
-            _mouseHeld = false;
             mousePosition = Vector3.zero;
         }
     }
@@ -144,14 +129,8 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        tvOS = 31
+        Android = 11
     }
 
     public static class Application
@@ -194,7 +173,6 @@ namespace UnityEngine
         class Store
         {
             public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -240,17 +218,11 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue) { return Data.Ints.TryGetValue(key, out var v) ? v : defaultValue; }
 
-        public static float GetFloat(string key, float defaultValue) { return Data.Floats.TryGetValue(key, out var v) ? v : defaultValue; }
-
         public static string GetString(string key) { return GetString(key, ""); }
 
         public static string GetString(string key, string defaultValue) { return Data.Strings.TryGetValue(key, out var v) ? v : defaultValue; }
 
-        public static bool HasKey(string key) { return Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key); }
-
         public static void SetInt(string key, int value) { Remove(key); Data.Ints[key] = value; Save(); }
-
-        public static void SetFloat(string key, float value) { Remove(key); Data.Floats[key] = value; Save(); }
 
         public static void SetString(string key, string value) { Remove(key); Data.Strings[key] = value; Save(); }
 
@@ -265,7 +237,6 @@ namespace UnityEngine
         static void Remove(string key)
         {
             Data.Ints.Remove(key);
-            Data.Floats.Remove(key);
             Data.Strings.Remove(key);
         }
     }

@@ -499,11 +499,6 @@ namespace UnityEngine
             _invokes.RemoveAll(i => i.Owner == (object)owner && (name == null || i.Name == name));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            return _invokes.Any(i => i.Owner == (object)owner && i.Name == name);
-        }
-
         static void RunInvokes()
         {
             foreach (var inv in _invokes.Where(i => i.At <= Time.time).ToList())

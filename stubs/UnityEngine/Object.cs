@@ -367,15 +367,6 @@ namespace UnityEngine
 
         public Transform FindChild(string n) { return Find(n); }
 
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-            {
-                if (t == other) return true;
-            }
-            return false;
-        }
-
         internal IEnumerable<Transform> SelfAndDescendants()
         {
             yield return this;
@@ -455,15 +446,9 @@ namespace UnityEngine
         /// <summary>Stops only the coroutines started by this name.</summary>
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
 
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction

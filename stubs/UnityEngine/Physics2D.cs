@@ -10,15 +10,12 @@ namespace UnityEngine
 {
     public enum ForceMode2D
     {
-        Force,
         Impulse
     }
 
     public enum RigidbodyInterpolation2D
     {
-        None,
-        Interpolate,
-        Extrapolate
+        Interpolate
     }
 
     public sealed class Rigidbody2D : Component
@@ -26,7 +23,6 @@ namespace UnityEngine
         [SerializeField] float m_GravityScale = 1f;
         [SerializeField] bool m_IsKinematic;
         [SerializeField] bool m_Simulated = true;
-        [SerializeField] float m_Mass = 1f;
 
         Vector2? _movePosition;
         float? _moveRotation;
@@ -36,17 +32,17 @@ namespace UnityEngine
         public float gravityScale { get { return m_GravityScale; } set { m_GravityScale = value; } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
         public bool simulated { get { return m_Simulated; } set { m_Simulated = value; } }
-        public float mass { get { return m_Mass; } set { m_Mass = value; } }
         public RigidbodyInterpolation2D interpolation { get; set; }
 
         public Vector2 position { get { return transform.position; } }
 
         public Vector2 worldCenterOfMass { get { return transform.position; } }
 
+        /// <summary>An impulse on a body of the engine's default mass, 1.</summary>
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
             if (m_IsKinematic) return;
-            velocity += mode == ForceMode2D.Impulse ? force / m_Mass : force / m_Mass * Time.fixedDeltaTime;
+            velocity += force;
         }
 
         public void MovePosition(Vector2 target) { _movePosition = target; }
@@ -164,7 +160,6 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
     }

@@ -250,7 +250,7 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Keeps the parameters that scripts set; the triggers stay set until read.</summary>
+    /// <summary>Keeps the parameters that scripts set.</summary>
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
@@ -260,10 +260,6 @@ namespace UnityEngine
         public bool GetBool(string name) { return _parameters.TryGetValue(name, out var v) && v is bool b && b; }
 
         public void SetTrigger(string name) { _parameters[name] = "trigger"; }
-
-        public void ResetTrigger(string name) { _parameters.Remove(name); }
-
-        public bool IsTriggerSet(string name) { return _parameters.TryGetValue(name, out var v) && "trigger".Equals(v); }
     }
 
     /// <summary>Plays for its duration (one second unless set), or until stopped when it loops.</summary>
@@ -318,7 +314,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public static class GUI

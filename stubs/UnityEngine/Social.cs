@@ -33,9 +33,8 @@ namespace UnityEngine.SocialPlatforms.GameCenter
 {
     public static class GameCenterPlatform
     {
-        public static bool ShowsCompletionBanner { get; private set; }
-
-        public static void ShowDefaultAchievementCompletionBanner(bool value) { ShowsCompletionBanner = value; }
+        /// <summary>Banners are the device's own; none is shown here.</summary>
+        public static void ShowDefaultAchievementCompletionBanner(bool value) { }
     }
 }
 
@@ -100,8 +99,5 @@ namespace UnityEngine
         public static void ShowAchievementsUI() { Debug.Log("Social: achievements shown (" + _achievements.Count + " reported)"); }
 
         public static void ShowLeaderboardUI() { Debug.Log("Social: leaderboards shown (" + _scores.Count + " boards)"); }
-
-        /// <summary>The best score reported to a board, or -1.</summary>
-        public static long BestScore(string board) { return _scores.TryGetValue(board, out var s) ? s : -1; }
     }
 }

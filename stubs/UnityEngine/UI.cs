@@ -26,10 +26,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { _listeners.Add(call); }
 
-        public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
-
-        public void RemoveAllListeners() { _listeners.Clear(); }
-
         public void AddPersistentListener(Object target, string methodName, string argument = null)
         {
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
