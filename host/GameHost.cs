@@ -112,6 +112,7 @@ namespace Host
                 var m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
                 if (m == null) continue;
                 var parameters = m.GetParameters();
+                if (parameters.Length != (argument == null ? 0 : 1)) throw new ArgumentException(method + " takes " + parameters.Length + " argument(s)");
                 object[] args = null;
                 if (parameters.Length == 1)
                 {
@@ -168,7 +169,7 @@ namespace Host
 
         public const string Help =
             "commands: wait SECONDS | frames N | click PATH [METHOD [ARG]] | tap X Y | swipe X1 Y1 X2 Y2 | key KEY | " +
-            "gui LABEL | show | pause | resume | quit";
+            "gui LABEL | show | pause | resume | quit | help";
 
         // ------------------------------------------------------------------ show
 

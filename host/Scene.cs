@@ -582,10 +582,6 @@ namespace Host
             var upgrades = Comp<UpgradesMenu>("MenuManager/UpgradesMenu");
             upgrades.DefaultSelection = GameHost.FindPath("MenuManager/UpgradesMenu/Panel/tabs_group_on/container1/health");
 
-            var boosters = Comp<BoostersMenu>("MenuManager/BoostMenu");
-            var popup = Comp<BoostersPopupMenu>("MenuManager/BoostPopup");
-            popup.DefaultSelection = GameHost.FindPath("MenuManager/BoostPopup/Panel/buttons/btnUpgradeBuy");
-
             var playground = Comp<Playground>("Playground");
             playground.Levels = new[] { 15, 25, 35, 45, 60 };
             playground.Easy = new LevelBalance
