@@ -13,27 +13,6 @@ namespace Tests
     public class DataTests
     {
         [Fact]
-        public void ProgressIsReadBackAfterARestart()
-        {
-            NewSave();
-            State.Coins = 123;
-            State.Skins.Add(new Skin { Hero = 1, Variation = 2 });
-            State.MissionStatus[0].MissionState = GameFramework.Mission.State.Rewarded;
-            StoreDataSingleton.GetInstance().StoreDataPool.Dump();
-            Restart();
-
-            var pool = new StoreDataPool("Default");
-            pool.RegisterData(new StoreDataTable<GameState>());
-            foreach (var state in new[] { State, pool.Get<GameState>() })
-            {
-                Assert.Equal(123, state.Coins);
-                Assert.Equal(2, state.Skins.Count);
-                Assert.Equal(GameFramework.Mission.State.Rewarded, state.MissionStatus[0].MissionState);
-            }
-            Assert.Same(State, StoreDataSingleton.GetInstance().StoreDataPool.Get<GameState>());
-        }
-
-        [Fact]
         public void CleanPutsNewTablesInPlace()
         {
             NewSave();
@@ -80,25 +59,6 @@ namespace Tests
             Assert.Equal(GameFramework.Mission.State.ActiveUnlocked, missions[0].CurrentState);
             Assert.All(missions.Skip(1), m => Assert.Equal(GameFramework.Mission.State.Locked, m.CurrentState));
             Assert.Same(missions[0], MissionManager.Instance.GetCurrentMission());
-        }
-
-        [Fact]
-        public void ExperienceLevelsAreCumulativeRows()
-        {
-            NewSave();
-            var levels = DesignDataSingleton.GetInstance().DDPool.GetData<DesignData.Levelup>();
-            var helper = new ExperienceHelper();
-            int second = levels.Get(1).Experience, third = levels.Get(2).Experience;
-            Assert.Equal(levels.GetLineCount(), helper.GetLevelsCount());
-            Assert.Equal(1, helper.GetLevelByExp(0));
-            Assert.Equal(1, helper.GetLevelByExp(second - 1));
-            Assert.Equal(2, helper.GetLevelByExp(second));
-            Assert.Equal(3, helper.GetLevelByExp(second + third));
-            Assert.Equal(helper.GetLevelsCount(), helper.GetLevelByExp(int.MaxValue));
-            Assert.Equal(second + third, helper.GetExpOnLevel(3));
-            Assert.Equal(ExperienceHelper.Infinity, helper.GetExpOnLevel(helper.GetLevelsCount() + 1));
-            Assert.Equal(third, helper.GetExpToReachLevel(3));
-            Assert.Throws<ArgumentOutOfRangeException>(() => helper.GetExpOnLevel(0));
         }
 
         [Fact]

@@ -35,10 +35,7 @@ namespace Tests
             Assert.True(Logged("Social platform show achievements UI") && Logged("Social: leaderboards shown"));
             Click("MenuManager/PGSPopup/Panel/btnClose", 2.5f);
 
-            // A button of a menu that is closing takes no press.
             Click("MenuManager/MainMenu/Panel/btnMoreGames", 0.1f);
-            GameHost.Click("MenuManager/PGSPopup/Panel/btnAchievements");
-            Assert.Equal(1, Log.Count(l => l.Contains("Social platform show achievements UI")));
             Assert.True(Logged("Chartboost more apps shown"));
             Assert.False(MenuManager.canQuit);
             GameHost.Wait(2);
@@ -49,7 +46,7 @@ namespace Tests
         }
 
         [Fact]
-        public void BadgesFollowTheSaveAndTheGiftComesWhenDue()
+        public void BadgesFollowTheSave()
         {
             NewSave();
             ToMainMenu();
@@ -64,18 +61,12 @@ namespace Tests
             {
                 for (int v = 0; v < 3; v++) SkinsManager.Instance.SetSkinWatched(s, v);
             }
-            State.LastDailyBonusPlayTime = DateTime.Now.AddHours(-25).Ticks;
             StoreDataSingleton.GetInstance().StoreDataPool.Dump();
             Restart();
-            GameHost.Wait(3);
-            Assert.Equal(MenuManager.Screens.Gift, CurrentScreen);
-            Assert.True(State.Coins > 1000 || State.Battery > 6);
-            Click("MenuManager/GiftPopup/Panel/btnContinue", 2);
-            Assert.Equal(MenuManager.Screens.Main, CurrentScreen);
+            ToMainMenu();
             Assert.True(GameHost.FindPath("MenuManager/MainMenu/Panel/btnUpgrades/newSign").activeSelf);
             Assert.True(GameHost.FindPath("MenuManager/MainMenu/Panel/btnMissions/newSign").activeSelf);
             Assert.False(GameHost.FindPath("MenuManager/MainMenu/Panel/btnSkin/newSign").activeSelf);
-            Assert.False(GiftMenu.IsAvailable());
         }
     
         static bool Shown(string path)

@@ -367,11 +367,7 @@ namespace Tests
             });
             SoundManager.SetMusicMuted(true);
             I2.Loc.LocalizationManager.CurrentLanguage = "German";
-            GameHost.Quit();
-            string save = System.IO.File.ReadAllText(PlayerPrefs.FilePath);
-            Assert.Equal(save, System.IO.File.ReadAllText(iCloud.CloudFile));
-
-            Restart();
+            QuitAndRestart();
             ToMainMenu();
             Assert.Equal("777", Text("MenuManager/CurrencyMenu/CoinsText"));
             Assert.Equal("9", Text("MenuManager/CurrencyMenu/BatteryText"));
@@ -381,8 +377,12 @@ namespace Tests
             Assert.True(SoundManager.GetMusicMuted());
             Assert.Equal("German", I2.Loc.LocalizationManager.CurrentLanguage);
 
+            // The phone's own save is lost; the cheat panel loads the copy the quit put in the cloud.
             System.IO.File.Delete(PlayerPrefs.FilePath);
-            iCloud.Instance.Load();
+            Restart();
+            Assert.Equal(0, State.Coins);
+            GameHost.Gui("Cheats");
+            GameHost.Gui("Load snapshot");
             Restart();
             Assert.Equal(777, State.Coins);
         }

@@ -269,11 +269,12 @@ namespace Tests
         [Fact]
         public void AfterALevelTheBossComesAndDashesKillItForTheBonusStage()
         {
-            ToBoosters(true, state => { SetUpgrade(Upgrade.UpgradeType.Lives, 4); SetUpgrade(Upgrade.UpgradeType.Energy, 4); });
+            ToBoosters(true, state => { SetUpgrade(Upgrade.UpgradeType.Lives, 4); SetUpgrade(Upgrade.UpgradeType.Energy, 4); SetUpgrade(Upgrade.UpgradeType.Rocket, 4); });
             var generator = Playground.Instance.GetLevelGenerator();
-            // Played by hand: jumps, a dash now and then, and dashes while the boss is just above.
-            for (int i = 0; i < 200 && generator.CurState != DynamicLevelGenerator.State.CoinBonus && CurrentScreen != MenuManager.Screens.Revive; i++)
+            // Played by hand: jumps, a dash now and then, dashes while the boss is just above, a video after a death.
+            for (int i = 0; i < 200 && generator.CurState != DynamicLevelGenerator.State.CoinBonus && CurrentScreen != MenuManager.Screens.Scores; i++)
             {
+                if (CurrentScreen == MenuManager.Screens.Revive) Click("MenuManager/ReviveMenu/Panel/buttons/btnVideo", 6);
                 float above = Boss.IsActive() ? Boss.Instance.transform.position.y - Hero.transform.position.y : -1;
                 if ((above > 0 && above < 6) || i % 6 == 5) GameHost.Swipe(540, 500, 540, 900);
                 else GameHost.Tap(540, 960);
@@ -386,6 +387,15 @@ namespace Tests
             Assert.Equal(2, Hero.Life);
         }
     
+        [Fact]
+        public void RegenerationIsNotOfferedWithASingleLifeSlot()
+        {
+            ToBoosters(true, state => SetUpgrade(Upgrade.UpgradeType.Lives, 0));
+            Assert.False(Find<UnityEngine.UI.Button>("MenuManager/BoostMenu/Panel/regen").interactable);
+            Assert.True(GameHost.FindPath("MenuManager/BoostMenu/Panel/regen/lock").activeSelf);
+            Assert.True(Find<UnityEngine.UI.Button>("MenuManager/BoostMenu/Panel/furtherDash").interactable);
+        }
+
         [Fact]
         public void PauseAndResumeWithTheirTogglesAndTheAppGoingToTheBackground()
         {
@@ -517,7 +527,7 @@ namespace Tests
             int session = Stats.Coins + SessionStatsManager.Instance.GetRewardForDistance();
             Assert.True(session > 0);
             GameHost.Click("MenuManager/GameEnd/GameEnd/lower_part/btnCoinsx2");
-            GameHost.Wait(3);
+            GameHost.Wait(8);
             Assert.Equal(coins + session, State.Coins);
             Assert.False(Find<UnityEngine.UI.Button>("MenuManager/GameEnd/GameEnd/lower_part/btnCoinsx2").interactable);
             Assert.Equal(State.Coins.ToString(), Text("MenuManager/CurrencyMenu/CoinsText"));

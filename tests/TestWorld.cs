@@ -9,6 +9,7 @@ using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Tests.DeleteSaveAfterTest]
 
 namespace Tests
 {
@@ -16,6 +17,15 @@ namespace Tests
     /// Starts the game as the host does, on a save folder of the test's own, and starts it again
     /// as a new run of the program would (the game's static state dropped, the save kept).
     /// </summary>
+    /// <summary>Deletes the test's save folder, with the cloud folder beside it, when the test ends.</summary>
+    public class DeleteSaveAfterTestAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void After(MethodInfo methodUnderTest)
+        {
+            if (TestWorld.SaveDir != null && Directory.Exists(Path.GetDirectoryName(TestWorld.SaveDir))) Directory.Delete(Path.GetDirectoryName(TestWorld.SaveDir), true);
+        }
+    }
+
     public static class TestWorld
     {
         public static readonly List<string> Log = new List<string>();
@@ -100,11 +110,6 @@ namespace Tests
         public static T FindAny<T>() where T : Component
         {
             return Engine.SceneObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
-        }
-
-        public static int CountActive<T>() where T : Component
-        {
-            return Engine.SceneObjects.Count(o => o.activeInHierarchy && o.GetComponent<T>() != null);
         }
 
         public static string Text(string path)
