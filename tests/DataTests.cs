@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using DataPipeline.StoreData;
 using GameFramework;
 using StoreData;
 using UnityEngine;
