@@ -443,7 +443,7 @@ namespace Host
             Place(Button(t, "btnPause", hud.GetComponent<GameMenu>(), "ClickedOnPause"), 900, 1760, 180, 160);
             var lives = Ui(t, "lives", typeof(LifeIndicator)).GetComponent<LifeIndicator>();
             var energy = Ui(t, "energy", typeof(EnergyIndicator), typeof(Image)).GetComponent<EnergyIndicator>();
-            for (int i = 1; i <= 5; i++)
+            for (int i = 1; i <= 6; i++)
             {
                 lives.Slots.Add(Ui(lives.transform, "slot" + i + "/life_on", typeof(Image)).transform.parent);
                 var slot = Ui(energy.transform, "slot" + i + "/energy_on", typeof(Image)).transform.parent;

@@ -40,7 +40,9 @@ public class ExperienceHelper
 
     public int GetExpOnLevel(int level)
     {
-        // Levels start at 1; 0 throws, past the table returns Infinity.
+        // Level 0 starts at 0 experience; past the table returns Infinity.
+        if (level == 0)
+            return 0;
         if (level > lev2exp.Count)
             return Infinity;
         return lev2exp[level - 1];

@@ -29,7 +29,7 @@ public class Shooter : MonoBehaviour
     public Transform Target;
     public Transform Gun;
 
-    private ShooterBalance _currentBalance = new ShooterBalance();
+    private ShooterBalance _currentBalance;
 
     private int _numberOfBulletsInChain;
     private float _nextBulletDelay;

@@ -157,6 +157,20 @@ namespace Tests
             Assert.Equal(3, PlayerController.Instance.Energy);
             Assert.Equal(5, PlayerController.Instance.CannonDelay);
             Assert.Equal(2, UpgradeManager.Instance.GetUpgrade(Upgrade.UpgradeType.Magnet).GetCurrentValue());
+
+            // The fifth slot is bought too.
+            NewSaveAfterTutorial(state =>
+            {
+                state.UpgradeLevel.Find(u => u.UpgradeName == Upgrade.UpgradeType.Lives).UpgradeLevel = 4;
+                state.Experience = 2300;
+                state.Coins = 4000;
+            });
+            Click("MenuManager/MainMenu/Panel/btnUpgrades");
+            Assert.True(Lit(panel + "upgrIcons_group/4/upgrade_icon") && Lit(panel + "upgrIcons_group/5/unlockable"));
+            Click(panel + "btnUpgradeBuy");
+            Assert.Equal(0, State.Coins);
+            Assert.True(Lit(panel + "upgrIcons_group/5/upgrade_icon"));
+            Assert.False(GameHost.FindPath(panel + "btnUpgradeBuy").activeSelf);
         }
 
         [Fact]

@@ -161,6 +161,23 @@ namespace Tests
             Assert.True(walls.Min() > 21, "the first chunk's walls are cleared");
             Assert.True(Playground.Instance.GetLevelGenerator().GetGeneratedBlocksCount() > Stats.Blocks);
         }
+
+        [Fact]
+        public void ALevelBalanceWithoutMonstersIsStillBuilt()
+        {
+            ToBoosters();
+            foreach (var balance in new[] { Playground.Instance.Easy, Playground.Instance.Hard })
+            {
+                balance.pCannon = balance.pBigCannon = balance.pMovingMonster = balance.pRectMonster = balance.pSpikyMonster = balance.pSpikyBigMonster = 0;
+            }
+            Hero.IsGodMode = true;
+            Find<CheatsManager>("Debug").IsBotEnabled = true;
+            GameHost.Wait(30);
+            Assert.True(Stats.Blocks > 60);
+            Assert.True(PoolManager.Pools["Walls"].Max(t => t.position.y) > Hero.transform.position.y + 20);
+            Assert.Equal(0, GameHost.FindPath("Playground/Monsters").transform.childCount);
+            AssertNoErrors();
+        }
     
         /// <summary>The flight started and the hero held in the air, so things can be put beside it.</summary>
         static Rigidbody2D HoldHeroInTheAir()
@@ -491,6 +508,7 @@ namespace Tests
             Assert.Equal("4", Text(panel + "buttons/btnBuyRevive/Text"));
 
             int blocks = Stats.Blocks;
+            Find<Meters>("MenuManager/GameEnd/GameEnd/lower_part").FlyCoinsStartForDistance = null;
             GameHost.Click(panel + "buttons/btnClose");
             GameHost.Wait(2);
             Assert.Equal("death_go_drawn", GameManager.Instance.GetCurrentDeath());
@@ -498,6 +516,7 @@ namespace Tests
             Assert.Equal(MenuManager.Screens.Scores, CurrentScreen);
             GameHost.Wait(8);
             Assert.Equal(blocks.ToString(), Text("MenuManager/GameEnd/GameEnd/lower_part/distanceText"));
+            Assert.False(Logged("an error inside a tween callback"));
             Assert.Equal(blocks, State.BestDistance);
             Restart();
             Assert.Equal(blocks, State.BestDistance);

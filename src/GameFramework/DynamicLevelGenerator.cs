@@ -488,7 +488,7 @@ namespace GameFramework
 					// No monster on the first two blocks above a jumper; the counter stays at or
 					// below zero so it is reset after this block.
 					var isSkipMonster = isJumperBelow && i < skipMonstersAfterJumperCount;
-					if (!isSkipMonster)
+					if (!isSkipMonster && monsterIndex >= 0)
 					{
 						CreateMonster ((MonsterPosition)Random.Range (0, 3), _monsters[monsterIndex], pattern);
 						yield return null;

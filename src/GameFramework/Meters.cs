@@ -88,7 +88,7 @@ namespace GameFramework
 
         void OnDestinationbTweenerUpdate()
         {
-            if (UpdateCoinDelay())
+            if (FlyCoinsStartForDistance != null && UpdateCoinDelay())
             {
                 this.StartCoinFlyAnimation(this.FlyCoinsStartForDistance.gameObject, FlyCoinsDestinationPoint.gameObject, this.wayPointForDistance.gameObject);
             }
