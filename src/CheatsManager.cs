@@ -48,7 +48,8 @@ public class CheatsManager : MonoBehaviour
                 // Started by name so StopCoroutine("BotThink") can stop it. The name form of
                 // StopCoroutine only stops coroutines started that way.
                 StartCoroutine("BotThink");
-                PlayerController.Instance.IsGodMode = true;
+                if (PlayerController.Instance != null)
+                    PlayerController.Instance.IsGodMode = true;
             }
         }
         else

@@ -471,7 +471,7 @@ namespace GameFramework
                 //лог события "воспользоваться x2 монет"
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
                 {
-                    parameters.Add("coins_initially_earned", AnalyticsManager.CointToGroup(coinsBefore));
+                    parameters.Add("coins_initially_earned", AnalyticsManager.CointToGroup(toAdd));
                 }
                 AnalyticsManager.Instance.LogEventWithParameters("result_screen_x2_coins_use", parameters);
 

@@ -102,6 +102,7 @@ namespace GameFramework
                     SoundManager.PlaySound("Rocket_Hit");
                     Destroy(this.gameObject);
                     Destroy(trail, 4f);
+                    enabled = false;
                     break;
             }
         }

@@ -164,11 +164,11 @@ namespace GameFramework
 				// Killing running tweens on the scroll first keeps a fast run of selection changes
 				// from having two tweens fight over the same position.
 				scroll.DOKill ();
-				DOTween.To (() => scroll.verticalNormalizedPosition, x => scroll.verticalNormalizedPosition = x, end_pos, 0.5f);
+				DOTween.To (() => scroll.verticalNormalizedPosition, x => scroll.verticalNormalizedPosition = x, end_pos, 0.5f).SetTarget(scroll);
 			} else
 			{
 				scroll.DOKill ();
-				DOTween.To (() => scroll.verticalNormalizedPosition, x => scroll.verticalNormalizedPosition = x, end_pos, 0.2f);
+				DOTween.To (() => scroll.verticalNormalizedPosition, x => scroll.verticalNormalizedPosition = x, end_pos, 0.2f).SetTarget(scroll);
 			}
 		}
 

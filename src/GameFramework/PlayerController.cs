@@ -548,7 +548,7 @@ namespace GameFramework
 
         void HideBestScore()
         {
-            Destroy(_BestDistanceObject);
+            PoolManager.Pools["Utils"].Despawn(_BestDistanceObject.transform);
         }
 
         void ShowBestScore(int _prevBestDistance)

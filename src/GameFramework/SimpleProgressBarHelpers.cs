@@ -22,7 +22,8 @@ namespace GameFramework
         {
             progBar.MaxValue = max;
             progBar.Percent = (float)from/max;
-            DOTween.To(()=>progBar.Percent, x=>progBar.Percent = x, (float)to/max, duration);
+            progBar.DOKill();
+            DOTween.To(()=>progBar.Percent, x=>progBar.Percent = x, (float)to/max, duration).SetTarget(progBar);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace UnityEngine.UI.Extensions
 
 			TargetScrollRect.DOKill();
 			// Eases verticalNormalizedPosition to the target over 0.5 seconds.
-			DOTween.To(() => TargetScrollRect.verticalNormalizedPosition, x => TargetScrollRect.verticalNormalizedPosition = x, newVerticalNormalizedPosition, 0.5f);
+			DOTween.To(() => TargetScrollRect.verticalNormalizedPosition, x => TargetScrollRect.verticalNormalizedPosition = x, newVerticalNormalizedPosition, 0.5f).SetTarget(TargetScrollRect);
 
 			PrevSelection = currentSelected;
 		}
