@@ -107,7 +107,7 @@ public class ComboChecker : MonoBehaviour
 
     private int GetReward(int killCounter, int oneKillReward)
     {
-        return (int)(killCounter*oneKillReward);
+        return killCounter*oneKillReward;
     }
 
     void Update()

@@ -40,7 +40,7 @@ public class ExperienceMenu : MonoBehaviour
             // Progress within the level: 150 exp with thresholds 100 and 200 gives a fill of 0.5.
             int myExpCount = exp - expHelper.GetExpOnLevel(level);
             int diff = nextExpCount - expHelper.GetExpOnLevel(level);
-            fill = (float)myExpCount / (float)diff;
+            fill = (float)myExpCount / diff;
         }
 
         ExperienceBar.fillAmount = fill;

@@ -60,7 +60,7 @@ public class PopupsManager : MonoBehaviour
 	public void ShowSpeechBuble(string speech)
 	{
 		_speechBubble.isOpen = true;
-		((TextMeshProUGUI)_speechBubble.transform.FindChild("Panel/textSpeechBubble").GetComponent<TextMeshProUGUI>()).text = speech;
+		_speechBubble.transform.FindChild("Panel/textSpeechBubble").GetComponent<TextMeshProUGUI>().text = speech;
 
 		// Removes animation objects left by an earlier ShowSpeechBubleWithAnimation, keeping only
 		// the text.
@@ -91,9 +91,9 @@ public class PopupsManager : MonoBehaviour
 
 		Transform panel = _speechBubble.transform.FindChild ("Panel");
 
-		((TextMeshProUGUI)panel.FindChild ("textSpeechBubble").GetComponent <TextMeshProUGUI> ()).text = speech;
+		panel.FindChild ("textSpeechBubble").GetComponent <TextMeshProUGUI> ().text = speech;
 
-		GameObject animator = Instantiate (animationObject) as GameObject;
+		GameObject animator = Instantiate (animationObject);
 		animator.transform.SetParent (panel, false);
 		animator.transform.localScale = Vector3.one;
 		animator.transform.rotation = Quaternion.identity;
@@ -108,7 +108,7 @@ public class PopupsManager : MonoBehaviour
 	public void ShowCheckBox(string message)
 	{
 		_checkboxPopup.isOpen = true;
-		((TextMeshProUGUI)_checkboxPopup.transform.FindChild("Panel/GameObject/textSpeechCheckPopup").GetComponent<TextMeshProUGUI>()).text = message;
+		_checkboxPopup.transform.FindChild("Panel/GameObject/textSpeechCheckPopup").GetComponent<TextMeshProUGUI>().text = message;
 	}
 	
 	public void SetCheckBoxActive(bool active)
@@ -117,7 +117,7 @@ public class PopupsManager : MonoBehaviour
 		{
 			SoundManager.PlaySound("Mission_Completed");
 		}
-		((Image)_checkboxPopup.transform.FindChild("Panel/GameObject/checkbox_off/checkbox_on").GetComponent<Image>()).enabled = active;
+		_checkboxPopup.transform.FindChild("Panel/GameObject/checkbox_off/checkbox_on").GetComponent<Image>().enabled = active;
 	}
 	
 	public void HideCheckBox()
@@ -136,7 +136,7 @@ public class PopupsManager : MonoBehaviour
 	public void ShowTextPopup(string text)
 	{
 		_textPopup.isOpen = true;
-		((TextMeshProUGUI)_textPopup.transform.FindChild("Panel/GameObject/textPopupText").GetComponent<TextMeshProUGUI>()).text = text;
+		_textPopup.transform.FindChild("Panel/GameObject/textPopupText").GetComponent<TextMeshProUGUI>().text = text;
 		CancelInvoke("HideTextPopup");
 	}
 
@@ -148,8 +148,8 @@ public class PopupsManager : MonoBehaviour
 	public void ShowStagePopup(string stageText, string coinsText)
 	{
 		_stagePopup.SetActive(true);
-		((TextMeshProUGUI)_stagePopup.transform.FindChild("Panel/windowHeaderText").GetComponent<TextMeshProUGUI>()).text = stageText;
-		((TextMeshProUGUI)_stagePopup.transform.FindChild("Panel/coinsText").GetComponent<TextMeshProUGUI>()).text = coinsText;
+		_stagePopup.transform.FindChild("Panel/windowHeaderText").GetComponent<TextMeshProUGUI>().text = stageText;
+		_stagePopup.transform.FindChild("Panel/coinsText").GetComponent<TextMeshProUGUI>().text = coinsText;
 
 		_stagePopup.GetComponent<Animator>().SetTrigger("stageOpen");
 
@@ -165,7 +165,7 @@ public class PopupsManager : MonoBehaviour
 	public void SetComboTransparency(float alpha)
 	{
 		// Ease-out curve 1 - (1 - a)^2 written as -a(a - 2): 0 gives 0, 0.5 gives 0.75, 1 gives 1.
-		float y = (float)(-(alpha * (alpha - (double) 2.0f)));
+		float y = (float)-(alpha * (alpha - 2.0));
 		_comboTextGroup.alpha = y;
 	}
 
@@ -181,8 +181,8 @@ public class PopupsManager : MonoBehaviour
 
 		_comboPopupShown = true;
 
-		((TextMeshProUGUI)_comboPopup.transform.FindChild("Panel/textGroup/x").GetComponent<TextMeshProUGUI>()).text = multiplyfier;
-		((TextMeshProUGUI)_comboPopup.transform.FindChild("Panel/comboPrize").GetComponent<TextMeshProUGUI>()).text = coins.ToString();
+		_comboPopup.transform.FindChild("Panel/textGroup/x").GetComponent<TextMeshProUGUI>().text = multiplyfier;
+		_comboPopup.transform.FindChild("Panel/comboPrize").GetComponent<TextMeshProUGUI>().text = coins.ToString();
 		_comboPopup.transform.FindChild("Panel/comboParticles").GetComponent<ParticleSystem>().Play();
 		_comboTextGroup.alpha = 1f;
 

@@ -320,7 +320,7 @@ public class SkinMenu : Menu {
         
         // Each change spawns an effect that is destroyed after 0.6 s, so fast browsing can have
         // several of them alive at once.
-        GameObject effect = (GameObject)Instantiate(_changeSkinEffects, Vector3.zero, Quaternion.identity);
+        GameObject effect = Instantiate(_changeSkinEffects, Vector3.zero, Quaternion.identity);
         Destroy(effect, 0.6f);
     }
 

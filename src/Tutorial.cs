@@ -357,7 +357,7 @@ public class Tutorial : MonoBehaviour
 
         GameObject energyPrefab = PrefabHolder.Instance.GetPrefab("energy");
         var energyPos = new Vector3(10.5f, PlayerController.Instance.transform.position.y + 5);
-        var energy = (GameObject) Instantiate(energyPrefab, energyPos, Quaternion.identity);
+        var energy = Instantiate(energyPrefab, energyPos, Quaternion.identity);
         energy.transform.localScale = Vector3.zero;
         energy.transform.DOScale(Vector3.one, 1);
 

@@ -45,7 +45,7 @@ namespace GameFramework
 			{
 				// Seeds Unity's global generator, so every other Random call in the game is
 				// affected too; zero means seed from the tick count.
-				Random.seed = (seed == 0) ? ((int)Environment.TickCount) : seed;
+				Random.seed = (seed == 0) ? Environment.TickCount : seed;
 			}
 
 			public string FromArray(string[] arr)
@@ -567,7 +567,7 @@ namespace GameFramework
 		bool CreateEnergy()
 		{
 			var prefab = PrefabHolder.Instance.GetPrefab ("energy");
-			var obj = Instantiate (prefab, currentBlockPos + _coinsPosOffsets [_rnd.Coin () ? 0 : 1], Quaternion.identity) as GameObject;
+			var obj = Instantiate (prefab, currentBlockPos + _coinsPosOffsets [_rnd.Coin () ? 0 : 1], Quaternion.identity);
 			obj.transform.parent = _entitiesParent;
 			_currentGarbageGeneration.objectsToDestroy.Add (obj);
 			return true;
@@ -663,7 +663,7 @@ namespace GameFramework
 				pos = MonsterPosition.Center;
 			}
 			var monsterPrefab = PrefabHolder.Instance.GetPrefab(monsterName);
-			var monster = Instantiate(monsterPrefab, currentBlockPos + _monstPosOffsets[(int)pos], Quaternion.identity) as GameObject;
+			var monster = Instantiate(monsterPrefab, currentBlockPos + _monstPosOffsets[(int)pos], Quaternion.identity);
 			monster.GetComponent<EnemyBase>().SetHardness(_currentBalance.Hardness);
 			monster.GetComponent<EnemyBase>().SetWallEnv(wallConfig);
 			monster.transform.parent = _monstersParent;

@@ -131,7 +131,7 @@ namespace GameFramework
         {
             // The source object is cloned, so it has to be a ready coin visual. It may be
             // inactive, which is why the clone is activated.
-            var coin = Instantiate(src, src.transform.position, Quaternion.identity) as GameObject;
+            var coin = Instantiate(src, src.transform.position, Quaternion.identity);
             if (coin != null)
             {
                 coin.SetActive(true);

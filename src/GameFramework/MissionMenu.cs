@@ -257,7 +257,7 @@ namespace GameFramework
 				string cardIndex = (i + 1).ToString("000");
 
 				Mission mission = missions[i];
-				GameObject card = (GameObject) Instantiate(_cardPrefab);
+				GameObject card = Instantiate(_cardPrefab);
 				card.transform.SetParent(cards_grid.transform);
 				card.transform.localScale = new Vector3(1f, 1f, 1f);
 				card.transform.localPosition = Vector3.zero;

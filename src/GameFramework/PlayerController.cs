@@ -659,7 +659,7 @@ namespace GameFramework
                     var rocket = Instantiate(PrefabHolder.Instance.GetPrefab("rocket"),
                             new Vector3(go_root.transform.position.x, go_root.transform.position.y + 2,
                                 go_root.transform.position.z)
-                            , transform.rotation) as GameObject;
+                            , transform.rotation);
 
                     rocket.GetComponent<Missile>().SetTarget(target);
                     // The rocket cooldown resets only when a target was found. With no target, the

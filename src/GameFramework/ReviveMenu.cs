@@ -139,7 +139,7 @@ namespace GameFramework
                 }
                 // Truncation shows 5 down to 0 for a six second timer; the tick sound plays on
                 // each change of the shown digit.
-                int secs = (int)(_timerToClose);
+                int secs = (int)_timerToClose;
                 if (_textTimer.text != secs.ToString())
                 {
                     _textTimer.text = secs.ToString();
