@@ -44,20 +44,20 @@ public class FPSMeter : MonoBehaviour
 		// covers the time since startup.
 		_FPS = 1f / (Time.realtimeSinceStartup - _timer);
 
-		if (this._FPS < this._minFPS)
+		if (_FPS < _minFPS)
 		{
-			this._minFPS = this._FPS;
+			_minFPS = _FPS;
 
 			// A new low is held for 5 seconds after the latest drop, then reset to the 1000
 			// sentinel.
-			this.CancelInvoke("FPSMinReset");
+			CancelInvoke("FPSMinReset");
 
-			this.Invoke("FPSMinReset", 5f);
+			Invoke("FPSMinReset", 5f);
 		}
 
-		_mesh.text = string.Format("FPS = {0:F1}\nAverage FPS={1}\nMin FPS={2}\nGCTime={3}", new object[] { this._FPS, this._averageFPS, this._minFPS, FPSMeter.GCTime });
+		_mesh.text = string.Format("FPS = {0:F1}\nAverage FPS={1}\nMin FPS={2}\nGCTime={3}", _FPS, _averageFPS, _minFPS, GCTime);
 
-		this._timer = Time.realtimeSinceStartup;
+		_timer = Time.realtimeSinceStartup;
 	}
 
 	private IEnumerator FPSAverage()
@@ -77,12 +77,12 @@ public class FPSMeter : MonoBehaviour
 			}
 
 			// Frames counted in about one second of real time, e.g. 58.
-			this._averageFPS = Time.frameCount - frame;
+			_averageFPS = Time.frameCount - frame;
 		}
 	}
 
 	private void FPSMinReset()
 	{
-		this._minFPS = 1000f;
+		_minFPS = 1000f;
 	}
 }

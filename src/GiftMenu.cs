@@ -157,8 +157,8 @@ public class GiftMenu : Menu
     {
         int count = DesignDataSingleton.GetInstance().DDPool.GetData<DesignData.DailyBonus>().GetLineCount();
         // Uniform index in 0..count-1; Random.Range with ints excludes the upper bound.
-        int seed = Random.Range(0, count);
-        DailyBonus ret = DesignDataSingleton.GetInstance().DDPool.GetData<DesignData.DailyBonus>().Get(seed);
+        int index = Random.Range(0, count);
+        DailyBonus ret = DesignDataSingleton.GetInstance().DDPool.GetData<DesignData.DailyBonus>().Get(index);
         return ret;
     }
 

@@ -46,9 +46,8 @@ public class HelpMenu : Menu
             return;
         }
 
-        var name = MenuManager.Instance.GetCurrentScreen();
-        MenuManager.Screens screenAsEnum = name;
-        if (screenAsEnum != MenuManager.Screens.Help)
+        MenuManager.Screens curScreen = MenuManager.Instance.GetCurrentScreen();
+        if (curScreen != MenuManager.Screens.Help)
         {
             return;
         }

@@ -23,17 +23,17 @@ public class RateMenu : GameFramework.Menu
     {
         // The counter holds 5, 15 or 25 whenever the prompt is open, mapped to times_opened 1, 2
         // or 3; any other count reports 1.
-        int num = PlayerPrefs.GetInt("MainMenuRateCounter", 0);
+        int rateCounter = PlayerPrefs.GetInt("MainMenuRateCounter", 0);
         int param = 1;
-        if (num == 5)
+        if (rateCounter == 5)
         {
             param = 1;
         }
-        if (num == 15)
+        if (rateCounter == 15)
         {
             param = 2;
         }
-        if (num == 25)
+        if (rateCounter == 25)
         {
             param = 3;
         }
@@ -76,27 +76,27 @@ public class RateMenu : GameFramework.Menu
     /// </summary>
     public static bool ShouldShowRate()
     {
-        int num = PlayerPrefs.GetInt("MainMenuRateCounter", 0);
-        num++;
-        PlayerPrefs.SetInt("MainMenuRateCounter", num);
-        bool flag = PlayerPrefs.GetInt("Rated", 0) == 1;
-        string @string = PlayerPrefs.GetString("RatedVersion");
+        int rateCounter = PlayerPrefs.GetInt("MainMenuRateCounter", 0);
+        rateCounter++;
+        PlayerPrefs.SetInt("MainMenuRateCounter", rateCounter);
+        bool rated = PlayerPrefs.GetInt("Rated", 0) == 1;
+        string ratedVersion = PlayerPrefs.GetString("RatedVersion");
         // Rated on this version means never prompt again; rated on an older version clears the
         // flag and restarts the count at 1.
-        if (flag)
+        if (rated)
         {
-            if (string.Equals(@string, Application.version))
+            if (string.Equals(ratedVersion, Application.version))
             {
                 return false;
             }
-            flag = false;
+            rated = false;
             PlayerPrefs.SetInt("Rated", 0);
-            num = 1;
-            PlayerPrefs.SetInt("MainMenuRateCounter", num);
+            rateCounter = 1;
+            PlayerPrefs.SetInt("MainMenuRateCounter", rateCounter);
         }
         // Only the 5th, 15th and 25th counted calls prompt; after 25 it never shows again until
         // reset or a new version.
-        return num == 5 || num == 15 || num == 25;
+        return rateCounter == 5 || rateCounter == 15 || rateCounter == 25;
     }
 
     public static void ResetRateParameters()

@@ -86,21 +86,21 @@ namespace GameFramework
 		{
 			// Gives values like "yes_enough_money" or "no_no_money". The money half is "enough"
 			// when at least one of the four upgrades is affordable.
-			string text = (!UpgradeManager.Instance.IsAnyUpgradeAvailable()) ? "no" : "yes";
+			string parameter = UpgradeManager.Instance.IsAnyUpgradeAvailable() ? "yes" : "no";
 
-			int num = 0;
+			int affordableCount = 0;
 
-			num += ((!UpgradeManager.Instance.IsEnoughMoneyForUpgrade(Upgrade.UpgradeType.Lives)) ? 0 : 1);
+			affordableCount += UpgradeManager.Instance.IsEnoughMoneyForUpgrade(Upgrade.UpgradeType.Lives) ? 1 : 0;
 
-			num += ((!UpgradeManager.Instance.IsEnoughMoneyForUpgrade(Upgrade.UpgradeType.Energy)) ? 0 : 1);
+			affordableCount += UpgradeManager.Instance.IsEnoughMoneyForUpgrade(Upgrade.UpgradeType.Energy) ? 1 : 0;
 
-			num += ((!UpgradeManager.Instance.IsEnoughMoneyForUpgrade(Upgrade.UpgradeType.Magnet)) ? 0 : 1);
+			affordableCount += UpgradeManager.Instance.IsEnoughMoneyForUpgrade(Upgrade.UpgradeType.Magnet) ? 1 : 0;
 
-			num += ((!UpgradeManager.Instance.IsEnoughMoneyForUpgrade(Upgrade.UpgradeType.Rocket)) ? 0 : 1);
+			affordableCount += UpgradeManager.Instance.IsEnoughMoneyForUpgrade(Upgrade.UpgradeType.Rocket) ? 1 : 0;
 
-			text += ((num <= 0) ? "_no_money" : "_enough_money");
+			parameter += affordableCount > 0 ? "_enough_money" : "_no_money";
 
-			return text;
+			return parameter;
 		}
 
 		protected override void OnActivated()
@@ -259,44 +259,44 @@ namespace GameFramework
 		{
 			for (int i = 0; i < this.itemList.Count; i++)
 			{
-				Transform transform = this.itemList[i];
+				Transform item = this.itemList[i];
 
 				// Slots below the level count as bought, the slot at the level is the next one
 				// with particles, and slots above are locked. For example, level 2 gives slots 0–1
 				// bought, slot 2 unlockable and slots 3–4 locked.
 				if (i < upgradeLevel)
 				{
-					transform.FindChild("upgrade_icon").GetComponent<Image>().enabled = true;
+					item.FindChild("upgrade_icon").GetComponent<Image>().enabled = true;
 
-					transform.FindChild("locked_upgrade").GetComponent<Image>().enabled = false;
+					item.FindChild("locked_upgrade").GetComponent<Image>().enabled = false;
 
-					transform.FindChild("unlockable").GetComponent<Image>().enabled = false;
+					item.FindChild("unlockable").GetComponent<Image>().enabled = false;
 
-					transform.FindChild("unlockable/unlock_particles").GetComponent<ParticleSystem>().Stop();
+					item.FindChild("unlockable/unlock_particles").GetComponent<ParticleSystem>().Stop();
 				}
 				else
 				{
 					if (i == upgradeLevel)
 					{
-						transform.FindChild("upgrade_icon").GetComponent<Image>().enabled = false;
+						item.FindChild("upgrade_icon").GetComponent<Image>().enabled = false;
 
-						transform.FindChild("locked_upgrade").GetComponent<Image>().enabled = false;
+						item.FindChild("locked_upgrade").GetComponent<Image>().enabled = false;
 
-						transform.FindChild("unlockable").GetComponent<Image>().enabled = true;
+						item.FindChild("unlockable").GetComponent<Image>().enabled = true;
 
-						transform.FindChild("unlockable/unlock_particles").GetComponent<ParticleSystem>().Play();
+						item.FindChild("unlockable/unlock_particles").GetComponent<ParticleSystem>().Play();
 					}
 					else
 					{
 						if (i > upgradeLevel)
 						{
-							transform.FindChild("upgrade_icon").GetComponent<Image>().enabled = false;
+							item.FindChild("upgrade_icon").GetComponent<Image>().enabled = false;
 
-							transform.FindChild("locked_upgrade").GetComponent<Image>().enabled = true;
+							item.FindChild("locked_upgrade").GetComponent<Image>().enabled = true;
 
-							transform.FindChild("unlockable").GetComponent<Image>().enabled = false;
+							item.FindChild("unlockable").GetComponent<Image>().enabled = false;
 
-							transform.FindChild("unlockable/unlock_particles").GetComponent<ParticleSystem>().Stop();
+							item.FindChild("unlockable/unlock_particles").GetComponent<ParticleSystem>().Stop();
 						}
 					}
 				}
