@@ -36,8 +36,7 @@ public class CreditsMenu : Menu
         TextMeshProUGUI creditsText = transform.Find("Panel/scrollText/ViewPort/creditsText").GetComponent<TextMeshProUGUI>();
         string version = Application.version;
         // The localized credits text takes the app version as its format argument.
-        string text = string.Format(I2.Loc.ScriptLocalization.Get("credits_text"), version);
-        creditsText.text = text;
+        creditsText.text = string.Format(I2.Loc.ScriptLocalization.Get("credits_text"), version);
     }
 
 	void Update()

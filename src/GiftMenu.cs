@@ -158,8 +158,7 @@ public class GiftMenu : Menu
         int count = DesignDataSingleton.GetInstance().DDPool.GetData<DesignData.DailyBonus>().GetLineCount();
         // Uniform index in 0..count-1; Random.Range with ints excludes the upper bound.
         int index = Random.Range(0, count);
-        DailyBonus ret = DesignDataSingleton.GetInstance().DDPool.GetData<DesignData.DailyBonus>().Get(index);
-        return ret;
+        return DesignDataSingleton.GetInstance().DDPool.GetData<DesignData.DailyBonus>().Get(index);
     }
 
     public static bool IsAvailable()
@@ -173,9 +172,7 @@ public class GiftMenu : Menu
             timer.SetFrom(now);
         }
         // The gift is available only after strictly more than the full delay has passed.
-        bool ret = timer.Elapsed(System.DateTime.Now.Ticks) > Timer.MinutesToTicks(NextSessionDelayMinutes);
-
-        return ret;
+        return timer.Elapsed(System.DateTime.Now.Ticks) > Timer.MinutesToTicks(NextSessionDelayMinutes);
     }
 
     /// <summary>

@@ -44,8 +44,7 @@ public class RouletteMenu : Menu
         LoadRoulette();
         MenuManager.Instance.ChangeSelection(DefaultSelection);
 
-        Dictionary<string, string> fields;
-        fields = new Dictionary<string, string>
+        Dictionary<string, string> fields = new Dictionary<string, string>
             {
                 {"timer_video", (IsRouletteReady() ? "yes/":"no/") + (IsVideoReady() ? "yes": "no")},
             };

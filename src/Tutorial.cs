@@ -101,9 +101,8 @@ public class Tutorial : MonoBehaviour
             // A missing mission counts as completed, so the tutorial is skipped rather than run
             // without it.
             if (tutorialMission == null) return true;//добее бы вернуть false но падает UIPlayerBlocks на миссии
-            var result = tutorialMission.CurrentState == Mission.State.CompleteAndHasReward ||
+            return tutorialMission.CurrentState == Mission.State.CompleteAndHasReward ||
                 tutorialMission.CurrentState == Mission.State.Rewarded;
-            return result;
         }
 
         public void StartTutorial()

@@ -112,14 +112,12 @@ namespace GameFramework
 
         public Mission GetActiveMission()
         {
-            Mission result = MissionsOrderedList.FirstOrDefault(x => x.CurrentState == Mission.State.ActiveUnlocked);
-            return result;
+            return MissionsOrderedList.FirstOrDefault(x => x.CurrentState == Mission.State.ActiveUnlocked);
         }
 
         public Mission GetCompleteMission()
         {
-            Mission result = MissionsOrderedList.FirstOrDefault(x => x.CurrentState == Mission.State.CompleteAndHasReward);
-            return result;
+            return MissionsOrderedList.FirstOrDefault(x => x.CurrentState == Mission.State.CompleteAndHasReward);
         }
 
         /// <summary>

@@ -160,8 +160,7 @@ namespace GameFramework
                 CurrentReviveNumberByBatteries++;
                 MenuManager.Instance.GoToGame(false);
                 
-                Dictionary<string, string> fields;
-                fields = new Dictionary<string, string>{
+                Dictionary<string, string> fields = new Dictionary<string, string>{
                 {"count_revives_this_flight", CurrentReviveNumber.ToString()}
             };
 
@@ -178,8 +177,7 @@ namespace GameFramework
             _revivedByVideo = true;
             PlayerController.Instance.StartRevival();
 
-            Dictionary<string, string> fields;
-            fields = new Dictionary<string, string>{
+            Dictionary<string, string> fields = new Dictionary<string, string>{
                 {"count_revives_this_flight", CurrentReviveNumber.ToString()}
             };
             AnalyticsManager.Instance.LogEventWithParameters("revive_video", fields);
