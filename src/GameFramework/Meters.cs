@@ -76,7 +76,7 @@ namespace GameFramework
             // the session values.
             float distCoinsDelay = 1f;
             Sequence s = DOTween.Sequence();
-            s.AppendInterval(distCoinsDelay).Append(DOTween.To(() => 0, x => TextSetter(TextDistance, x), deltaDistance, distanceFlyDuration).OnUpdate(OnDestinationbTweenerUpdate)).Append(DOTween.To(() => 0, x => TextSetter(TextCoins, x), deltaCoins, coinFlyDuration)
+            s.AppendInterval(distCoinsDelay).Append(DOTween.To(() => 0, x => TextSetter(TextDistance, x), deltaDistance, distanceFlyDuration).OnUpdate(OnDistanceTweenerUpdate)).Append(DOTween.To(() => 0, x => TextSetter(TextCoins, x), deltaCoins, coinFlyDuration)
                 .OnUpdate(OnCoinsTweenerUpdate));
 
             // The total balance counts from the balance at session start to the stored balance,
@@ -86,7 +86,7 @@ namespace GameFramework
                 .SetDelay(nextCoinDelay + this.coinFlyDuration + distCoinsDelay).SetTarget("CurrencyFly");
         }
 
-        void OnDestinationbTweenerUpdate()
+        void OnDistanceTweenerUpdate()
         {
             if (FlyCoinsStartForDistance != null && UpdateCoinDelay())
             {
