@@ -132,12 +132,12 @@ namespace GameFramework
                 // a player at 6.5 gives 2 degrees and +2 units.
                 float slidePos = (10.5f - playerPosX) / 2;
                 float slideRot = (10.5f - playerPosX) / 2;
-                var rotation = Quaternion.Euler(Slope, slidePos, 0);
+                var rotation = Quaternion.Euler(Slope, slideRot, 0);
                 // SpeedMove is 2.5, so 2.5 * 2 * dt gives a slerp factor of about 0.08 per frame
                 // at 60 fps.
                 transform.rotation = Quaternion.Slerp(transform.rotation, rotation, SpeedMove * (Time.deltaTime * 2));
 
-                position = (_playerTransform.position + OffsetFromPlayer) + new Vector3(slideRot, 0, 0);
+                position = (_playerTransform.position + OffsetFromPlayer) + new Vector3(slidePos, 0, 0);
 
                 if(Boss.IsActive())
                 {

@@ -356,9 +356,9 @@ namespace GameFramework
 			// animates.
 			if (_activeMissionCard != null)
 			{
-				Transform playButton = _activeMissionCard.transform.FindChild ("btn_claim");
-				playButton.DOKill();
-				playButton.DOPunchScale(-Vector3.one * 0.2f, 0.4f, 3, 1);
+				Transform claimButton = _activeMissionCard.transform.FindChild ("btn_claim");
+				claimButton.DOKill();
+				claimButton.DOPunchScale(-Vector3.one * 0.2f, 0.4f, 3, 1);
 			}
 		}
 
