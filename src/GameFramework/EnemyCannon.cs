@@ -47,10 +47,7 @@ namespace GameFramework
                 return;
             }
 
-            Vector3 target;
-            {
-                target = player.transform.position;
-            }
+            Vector3 target = player.transform.position;
 
             float rAngle = Angle(transform.position, target);
 
